@@ -1,0 +1,15 @@
+/// <summary>
+/// Each handler receives the SkeletonRenderer as its only argument.
+/// </summary>
+public delegate void UpdateBonesDelegate(SkeletonRenderer skeletonRenderer);
+
+public interface ISkeletonAnimation
+{
+    event UpdateBonesDelegate UpdateLocal;
+    event UpdateBonesDelegate UpdateWorld;
+    event UpdateBonesDelegate UpdateComplete;
+
+    void LateUpdate();
+
+    Spine.Skeleton Skeleton { get; }
+}

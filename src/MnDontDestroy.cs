@@ -1,0 +1,9 @@
+using UnityEngine;
+ 
+public class MnDontDestroy : MonoBehaviour 
+{
+    void Awake() 
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+}

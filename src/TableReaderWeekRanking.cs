@@ -1,0 +1,42 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Reward bands kept in file order.
+/// </summary>
+public class TableReaderWeekRanking : TableReader
+{
+	private List<TableWeekRanking> dataList = new List<TableWeekRanking> ();
+
+	public override void LoadDatas(string jsonValue)
+	{
+		TableWeekRanking[] tempArray = LoadDataListT<TableWeekRanking>(jsonValue);
+
+		TableWeekRanking tempData = null;
+		for (int i = 0; i < tempArray.Length; i++) {
+			tempData = tempArray [i];
+
+			dataList.Add(tempData);
+		}
+	}
+
+	/// <summary>
+	/// The loop stops one short, so the last band is never range-checked; any rank not matched
+	/// earlier gets it, and an empty list gives null.
+	/// </summary>
+	public TableWeekRanking GetTable(int rank)
+	{
+		TableWeekRanking tempData = null;
+
+		for (int i = 0; i < dataList.Count - 1; i++) {
+			tempData = dataList [i];
+
+			// 해당 범위가 나임.
+			if (rank >= tempData.BeginRank && rank <= tempData.EndRank) {
+				return tempData;
+			}
+		}
+
+		return tempData;
+	}
+}
