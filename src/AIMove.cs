@@ -345,8 +345,8 @@ public class AIMove : MonoBehaviour {
 				return;
 		}
 
-		bool rightRotation;
-		var angle = Util.GetAngle(tr, dest, out rightRotation);
+		bool rightRotation = false;
+		var angle = Util.GetAngle(tr, dest, ref rightRotation);
 
 		float realAngle = 0;
 		// Reversing the turn direction restarts turning from zero, so the pawn does not whip

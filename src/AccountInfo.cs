@@ -345,7 +345,7 @@ public static class AccountInfo
 			if(achieveInfo.tblAchieve == null)
 				continue;
 			
-			if(achieveInfo.tblAchieve.AchieveType == (int)AchieveType.LeagueAchieve)
+			if(achieveInfo.tblAchieve.AchieveType == (int)AchieveType.League)
 				continue;
 			
 			// This is set before the reward check, so by the time the loop breaks

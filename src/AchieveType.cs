@@ -9,4 +9,5 @@ public enum AchieveType
     Death,
     KakaoFriend,
     Kill,
+    NoContolNoDamage,
 }

@@ -71,7 +71,7 @@ public class BuffEntity
 		{
 			owner.StopMoving(false, false);
 		}
-		else if (tblBuff.affectType == (int) AffectType.DoubleGrowScale) // 성장 
+		else if (tblBuff.affectType == (int) AffectType.Insight) // 성장 
 		{
 			if (owner.mine)
 				owner.BeginGrowthMapScale();

@@ -206,7 +206,7 @@ public class EffectManager : TMnSingleton<EffectManager> {
 		Storage.Load( RscType.Effect, RscPathType.Resources, rscName, new Action<Storage.Result>( OnCompleted ), data );
 	}
 
-	static public void Play( string rscName, Vector3 pos, Vector3 scale, GameObject parent, Action<GameObject> fnCompleted ) {
+	static public void Play( string rscName, Vector3 pos, Vector3 scale, GameObject parent, Action<GameObject> fnCompleted = null ) {
 		EffectData data = new EffectData( pos, scale, parent, fnCompleted );
 		Storage.Load( RscType.Effect, RscPathType.Resources, rscName, new Action<Storage.Result>( OnCompleted ), data );
 	}

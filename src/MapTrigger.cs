@@ -98,14 +98,14 @@ public class MapTrigger : MonoBehaviour
 		case TriggerType.JoinMap:
 			// Map joins are sent only for the local pawn and only during play, so other pawns or
 			// menus entering do not trigger a map change.
-			if(pawn.mine && SceneManager.Instance.current.currentState == SceneGameState.Play)
+			if(pawn.mine && (SceneGameState)SceneManager.Instance.current.currentState == SceneGameState.Play)
 			{
 				NetworkManager.Instance.Send_JoinMap(joinMapIndex);
 			}
 			break;
 			
 		case TriggerType.Nest:
-			if(pawn.mine && SceneManager.Instance.current.currentState == SceneGameState.Play)
+			if(pawn.mine && (SceneGameState)SceneManager.Instance.current.currentState == SceneGameState.Play)
 			{
 				// The nest sends the player's league as the map index instead of joinMapIndex.
 				NetworkManager.Instance.Send_JoinMap(AccountInfo.pawnInfo.league);

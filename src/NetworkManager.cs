@@ -2981,7 +2981,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
         sendPacket.Add(universalTime.Subtract(new System.DateTime(1970, 1, 1)).Ticks);
     }
 
-    private void EndPacket(string eventName, bool block, bool encrypt = true)
+    private void EndPacket(string eventName, bool block = false, bool encrypt = true)
     {
         if (sendPacket != null)
         {

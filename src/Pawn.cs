@@ -881,7 +881,7 @@ public class Pawn
         if (mine && sendPacket)
             TMnSingleton<NetworkManager>.Instance.Send_Move();
     }
-    public void MoveToTarget(Vector3 dest, float speed, float endReachedDistance, bool sendPacket = true)
+    public void MoveToTarget(Vector3 dest, float speed, float endReachedDistance = 0f, bool sendPacket = true)
     {
         if (aiMove == null)
             return;
@@ -1025,11 +1025,11 @@ public class Pawn
             case AffectType.Sonar:
                 if (!mine)
                     return false;
-                if (AccountInfo.battleType == BattleType.Normal)
+                if (AccountInfo.battleType == BattleType.Peace)
                     return false;
                 break;
             case AffectType.Nest:
-                if (AccountInfo.battleType == BattleType.Normal)
+                if (AccountInfo.battleType == BattleType.Peace)
                     return false;
                 break;
             case AffectType.GiveBuff:
@@ -1037,7 +1037,7 @@ public class Pawn
                     return false;
                 break;
             case AffectType.Portal:
-                if (AccountInfo.battleType != BattleType.Normal)
+                if (AccountInfo.battleType != BattleType.Peace)
                     return false;
                 break;
         }

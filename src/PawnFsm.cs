@@ -776,7 +776,7 @@ public class PawnFsm : MnFsmBase
 				isNowAuto = false;
 				continue;
 			}
-			if( AccountInfo.battleType != BattleType.ALONE )
+			if( AccountInfo.battleType != BattleType.Peace )
 			{
 				isNowAuto = false;
 				continue;

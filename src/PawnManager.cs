@@ -379,7 +379,7 @@ public class PawnManager : TSingleton<PawnManager>
 	
 	/// <summary>
 	/// Area skills target server pawns that are not the player's, lack a shield and are within the
-	/// skill range of the player; Normal and Self target only the player.
+	/// skill range of the player; None and Self target only the player.
 	/// </summary>
 	public List<string> FindSkillTarget(int skillIndex)
 	{
@@ -388,7 +388,7 @@ public class PawnManager : TSingleton<PawnManager>
 		List<string> list = new List<string>();
 		
 		TargetType tt = (TargetType)table.Target;
-		if (tt == TargetType.Normal || tt == TargetType.Self)
+		if (tt == TargetType.None || tt == TargetType.Self)
 		{
 			list.Add(this.player.serverID);
 		}
@@ -425,7 +425,7 @@ public class PawnManager : TSingleton<PawnManager>
 		List<Pawn> list = new List<Pawn>();
 
 		TargetType tt = (TargetType)table.Target;
-		if (tt == TargetType.Normal || tt == TargetType.Self)
+		if (tt == TargetType.None || tt == TargetType.Self)
 		{
 			list.Add(this.player);
 		}
@@ -571,7 +571,7 @@ public class PawnManager : TSingleton<PawnManager>
 	}
 	
 	public Pawn CreateOther(string uniqueID, string serverID, string nickname, MoveInfo moveInfo, PawnInfo pawnInfo, 
-		List<BuffInfo> buffInfoList, System.Action<Pawn> fnCompleted)
+		List<BuffInfo> buffInfoList, System.Action<Pawn> fnCompleted = null)
 	{
 		MakePawnInfo info = new MakePawnInfo();
 		info.Set(RscType.Pawn, uniqueID, serverID, nickname, moveInfo.pos, moveInfo.rot, pawnInfo, true, 1.0f, fnCompleted);
@@ -586,7 +586,7 @@ public class PawnManager : TSingleton<PawnManager>
 	/// <summary>
 	/// Local npcs get a generated serverID and count toward SpawnManager's total until removed.
 	/// </summary>
-	public bool CreateNpc(Vector3 pos, Quaternion rot, int tableIndex, SpawnRegion spawnRegion, System.Action<Pawn> fnCompleted)
+	public bool CreateNpc(Vector3 pos, Quaternion rot, int tableIndex, SpawnRegion spawnRegion = SpawnRegion.None, System.Action<Pawn> fnCompleted = null)
 	{
 		MakePawnInfo info = new MakePawnInfo();
 		
@@ -609,7 +609,7 @@ public class PawnManager : TSingleton<PawnManager>
 		return true;
 	}
 
-	public bool CreateServerNpc(string serverID, Vector3 pos, Quaternion rot, int tableIndex, float scale, System.Action<Pawn> fnCompleted)
+	public bool CreateServerNpc(string serverID, Vector3 pos, Quaternion rot, int tableIndex, float scale, System.Action<Pawn> fnCompleted = null)
 	{
 		MakePawnInfo info = new MakePawnInfo();
 

@@ -69,8 +69,8 @@ public class SceneGame : SceneBase
 		EffectManager.PrepareEffect();
 
 		AccountInfo.mapEntered = true;
-		// Only solo battles start spawning right away; other battle types keep the spawner paused.
-		if (AccountInfo.battleType == BattleType.Alone) TMnSingleton<SpawnManager>.Instance.pause = false;
+		// Only Peace starts spawning right away; other battle types keep the spawner paused.
+		if (AccountInfo.battleType == BattleType.Peace) TMnSingleton<SpawnManager>.Instance.pause = false;
 		else TMnSingleton<SpawnManager>.Instance.pause = true;
 
 		UIManager.BlockScreen(false);

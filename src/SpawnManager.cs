@@ -81,7 +81,7 @@ public class SpawnManager : TMnSingleton<SpawnManager>
 			// 게임이 플레이 중인 경우에만 스폰
 			if(ready && !pause)
 			{
-				if(AccountInfo.battleType == EFightType.PVE && 
+				if(AccountInfo.battleType == BattleType.Peace && 
 				   SceneManager.Instance.GetMapType() == MapType.Normal)
 				{
 					int growthIndex = PawnManager.Instance.GetCurrentGrowthIndex();
@@ -183,7 +183,7 @@ public class SpawnManager : TMnSingleton<SpawnManager>
 	//-------------------------------------------------------------------------------------------
 	public void Spawn(SpawnEntity entity, SpawnRegion spawnRegion, bool nearPlayer)
 	{
-		if(AccountInfo.battleType != EFightType.PVE)
+		if(AccountInfo.battleType != BattleType.Peace)
 		{
 			return;
 		}

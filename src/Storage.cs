@@ -270,7 +270,7 @@ public class Storage : TMnSingleton<Storage>
 	}
 	
 	// 리소스 읽기 요청
-	public static bool Load(RscType rscType, RscPathType rscPathType, string rscName, System.Action<Result> fnCompleted, object customData)
+	public static bool Load(RscType rscType, RscPathType rscPathType, string rscName, System.Action<Result> fnCompleted, object customData = null)
 	{
 		if(string.IsNullOrEmpty(rscName))
 			return false;

@@ -69,7 +69,7 @@ public class TableChar
 }
 
 /// <summary>
-/// Keeps every character by Index, plus grouped lists of NPCs whose openType is not Ready.
+/// Keeps every character by Index, plus grouped lists of NPCs whose openType is not DontShow.
 /// </summary>
 public class TableReaderChar : TableReader
 {
@@ -89,8 +89,8 @@ public class TableReaderChar : TableReader
 			
 			// Only NPC rows that are open enough go into playerList and the groups; other rows are
 			// found only through GetTable.
-			if(temp[i].pawnType == (int)PawnType.Npc &&
-			   temp[i].openType != (int)OpenType.Ready)
+			if(temp[i].pawnType == (int)PawnType.Monster &&
+			   temp[i].openType != (int)CharOpenType.DontShow)
 			{
 				playerList.Add(temp[i]);
 				multiGroup.Add(temp[i].Group, temp[i]);

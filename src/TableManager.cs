@@ -636,7 +636,7 @@ public class TableManager : TSingleton<TableManager>
 		{
 		// 둥지 내 복귀 사용
 		case TutKind.UseNest:
-			if (AccountInfo.battleType == BattleType.None)
+			if (AccountInfo.battleType == BattleType.Peace)
 				return false;
 
 			if (AccountInfo.battleType == BattleType.Drain)
@@ -679,7 +679,7 @@ public class TableManager : TSingleton<TableManager>
 			if (tblMap == null)
 				return false;
 
-			if (tblMap.Type != (int)MapType.Drain)
+			if (tblMap.Type != (int)MapType.Free)
 				return false;
 			break;
 

@@ -365,10 +365,10 @@ public class UIGameMain : MonoBehaviour
             goHelp.SetActive(false);
             goScreenShot.SetActive(true);
             goStation.SetActive(true);
-            // Free battle shows only the portal skill. Drain and the other modes show the combat
+            // Peace shows only the portal skill. Drain and the other modes show the combat
             // skills. Drain reuses the nest button with the portal icon and hides the timer and
             // overlay.
-            if (AccountInfo.battleType == BattleType.Free)
+            if (AccountInfo.battleType == BattleType.Peace)
             {
                 goRightButtons.SetActive(true);
                 skillButtons[Defines.skillSonar].SetActiveButton(false);
@@ -546,7 +546,7 @@ public class UIGameMain : MonoBehaviour
             // A local tutorial returns to the lobby on the client alone, with no server round
             // trip. It clears the map state first so the lobby does not treat the player as still
             // inside a map.
-            if (TutorialManager.Instance.tutorialType == TutorialType.Local)
+            if (TutorialManager.Instance.tutorialType == TutorialType.Alone)
             {
                 AccountInfo.gotoStation = true;
                 AccountInfo.mapEntered = false;

@@ -45,7 +45,7 @@ public class UIGuildMemberItem : MonoBehaviour
     /// </summary>
     public void SetData(int index, UIGuild.MemberTab memberTab)
     {
-        if (memberTab == UIGuild.MemberTab.Member)
+        if (memberTab == UIGuild.MemberTab.Info)
         {
             if (AccountInfo.guildInfo.members.Count <= index)
                 return;
@@ -70,7 +70,7 @@ public class UIGuildMemberItem : MonoBehaviour
         goAgree.SetActive(false);
         goReject.SetActive(false);
                 
-        if (memberTab == UIGuild.MemberTab.Member)
+        if (memberTab == UIGuild.MemberTab.Info)
         {
             lblLogin.text = (guildMember.login == 1) ? Tm.Text("T_UI_GUILD_LOGIN") : Tm.Text("T_UI_GUILD_LOGOUT");
             lblNickName.text = guildMember.nickname;
@@ -82,8 +82,8 @@ public class UIGuildMemberItem : MonoBehaviour
             lblLogin.text = (guildReserved.login == 1) ? Tm.Text("T_UI_GUILD_LOGIN") : Tm.Text("T_UI_GUILD_LOGOUT");
             lblNickName.text = guildReserved.nickname;
 
-            // Accept and reject appear only when the viewer's own rank is at least BigBoss.
-            if (AccountInfo.guildInfo.auth >= GuildAuth.BigBoss)
+            // Accept and reject appear only when the viewer's own rank is at least Master.
+            if (AccountInfo.guildInfo.auth >= GuildAuthType.Master)
             {
                 goAgree.SetActive(true);
                 goReject.SetActive(true);
@@ -101,7 +101,7 @@ public class UIGuildMemberItem : MonoBehaviour
         if (uiGuild == null)
             return;
 
-        if (uiGuild.memberTab != UIGuild.MemberTab.Member)
+        if (uiGuild.memberTab != UIGuild.MemberTab.Info)
             return;
 
         if (guildMember.auth >= AccountInfo.guildInfo.auth)

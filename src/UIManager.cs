@@ -380,7 +380,7 @@ public class UIManager : TSingleton<UIManager>
         ShowNotice(text, GlobalData.TUTORIAL_MSG_DURATION);
     }
 
-    public static void Fade(FadeType fadeType, float duration, System.Action fnFinished)
+    public static void Fade(FadeType fadeType, float duration, System.Action fnFinished = null)
     {
         UIScreenFade.CustomClass customData = new UIScreenFade.CustomClass();
         customData.fadeType = fadeType;
@@ -391,7 +391,7 @@ public class UIManager : TSingleton<UIManager>
         UIManager.Instance.screenFade.Show(customData);
     }
 
-    public static void FadeOverlay(FadeType fadeType, float duration, System.Action fnFinished)
+    public static void FadeOverlay(FadeType fadeType, float duration = 0.5f, System.Action fnFinished = null)
     {
         UIScreenFade.CustomClass customData = new UIScreenFade.CustomClass();
         customData.fadeType = fadeType;
@@ -552,7 +552,7 @@ public class UIManager : TSingleton<UIManager>
         uiStation.RefreshUI(AccountInfo.pawnInfo.tableIndex);
     }
 
-    public static void RefreshRecordUI(UIRecord.RecordTabType tabType)
+    public static void RefreshRecordUI(UIRecord.RecordTabType tabType = UIRecord.RecordTabType.None)
     {
         if (UIManager.Instance.record.IsVisible() == false)
             return;

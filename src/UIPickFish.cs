@@ -347,7 +347,7 @@ public class UIPickFish : MonoBehaviour
 		}
 	}
 
-	public void OnResultBuy(bool success, bool addFish, int charTableIndex, int addStat, int setFishIndex)
+	public void OnResultBuy(bool success, bool addFish, int charTableIndex = 0, int addStat = 0, int setFishIndex = 0)
 	{
 		if (success)
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Tm;
 
 /// <summary>
 /// Settings window: each toggle is reloaded from stored state whenever the window is shown, and

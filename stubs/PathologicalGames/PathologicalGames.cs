@@ -1,0 +1,2 @@
+// Stands in for the PoolManager plug-in: src only imports its namespace.
+namespace PathologicalGames { }

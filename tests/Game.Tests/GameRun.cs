@@ -1,0 +1,100 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+// Runs the server stand-in and the start as the README does, feeding the start a command script.
+public sealed class GameServer : IDisposable
+{
+	public readonly int port;
+	readonly Process process;
+
+	public GameServer()
+	{
+		port = FreePortPair();
+		process = Process.Start(new ProcessStartInfo("node", $"server.js --port {port}") {
+			WorkingDirectory = Path.Combine(GameRun.root, "stubs", "server"),
+			RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+		process.OutputDataReceived += (s, e) => { };
+		process.ErrorDataReceived += (s, e) => { };
+		process.BeginOutputReadLine();
+		process.BeginErrorReadLine();
+		for (int i = 0; i < 100 && !Listening(port + 1); i++)
+			Thread.Sleep(100);
+	}
+
+	static bool Listening(int port)
+	{
+		try { using (TcpClient client = new TcpClient("127.0.0.1", port)) return true; }
+		catch (SocketException) { return false; }
+	}
+
+	static int FreePortPair()
+	{
+		for (;;)
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			if (port < 65000 && !Listening(port + 1))
+				return port;
+		}
+	}
+
+	public void Dispose()
+	{
+		try { process.Kill(true); } catch (InvalidOperationException) { }
+		process.Dispose();
+	}
+}
+
+public static class GameRun
+{
+	public static readonly string root = FindRoot();
+
+	static string FindRoot([System.Runtime.CompilerServices.CallerFilePath] string source = "")
+	{
+		for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			if (File.Exists(Path.Combine(dir.FullName, "src", "Game.csproj")))
+				return dir.FullName;
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
+	}
+
+	// Points the engine stand-in at the game's resources and a fresh data folder, for rule tests run in process.
+	public static void UseEngine()
+	{
+		if (UnityEngine.EngineHost.persistentDataPath != null)
+			return;
+		UnityEngine.EngineHost.resourcesPath = Path.Combine(root, "src", "Resources");
+		UnityEngine.EngineHost.persistentDataPath = NewDataFolder();
+	}
+
+	public static string NewDataFolder()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "fishgame-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	// Runs the start with the script's lines on standard input and gives what it printed.
+	public static string Start(GameServer server, string data, string device, string script, int timeoutSeconds = 120)
+	{
+		string start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
+		Process process = Process.Start(new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+		StreamWriter log = new StreamWriter(Path.Combine(data, "start-" + device + ".log"), true);
+		process.ErrorDataReceived += (s, e) => { lock (log) log.WriteLine(e.Data); };
+		process.BeginErrorReadLine();
+		process.StandardInput.Write(script.Replace("\r", string.Empty).TrimEnd() + "\nquit\n");
+		process.StandardInput.Close();
+		var output = process.StandardOutput.ReadToEndAsync();
+		if (!process.WaitForExit(timeoutSeconds * 1000))
+			process.Kill(true);
+		process.WaitForExit();
+		lock (log) log.Dispose();
+		return output.Result;
+	}
+}
