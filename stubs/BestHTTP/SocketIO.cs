@@ -86,13 +86,19 @@ namespace BestHTTP.SocketIO
 				Reconnection = false,
 				Transport = TransportProtocol.WebSocket,
 			});
-			io.OnConnected += (s, e) => Post(() => { State = States.Open; Socket.Raise("connect"); });
+			// The client library may hand on events before its connect event: they wait for it, as on the wire.
+			List<Action> early = new List<Action>();
+			object gate = new object();
+			io.OnConnected += (s, e) => Post(() => { State = States.Open; Socket.Raise("connect"); lock (gate) { early.ForEach(a => a()); early = null; } });
 			io.OnDisconnected += (s, reason) => Post(Close);
 			io.OnError += (s, message) => Post(() => Fail(message));
 			io.OnAny((name, ctx) =>
 			{
 				object[] args = ((List<object>)MiniJSON.Json.Deserialize(ctx.RawText)).Skip(1).ToArray();
-				Post(() => Socket.Raise(name, args));
+				Action raise = () => Socket.Raise(name, args);
+				lock (gate)
+					if (early != null) { early.Add(raise); return Task.CompletedTask; }
+				Post(raise);
 				return Task.CompletedTask;
 			});
 			if (options.AutoConnect) Open();

@@ -63,7 +63,8 @@ public class UILabel : UIWidget
 	// Readies the font settings for printing; nothing is printed here.
 	public void UpdateNGUIText() { }
 
-	public override string ToString() { return "\"" + (text ?? "").Replace("\n", "\\n") + "\""; }
+	// NUL characters have no glyph, so they show as nothing.
+	public override string ToString() { return "\"" + (text ?? "").Replace("\0", "").Replace("\n", "\\n") + "\""; }
 }
 
 public abstract class UIBasicSprite : UIWidget

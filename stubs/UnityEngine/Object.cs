@@ -46,7 +46,7 @@ namespace UnityEngine
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			if (typeof(T) == typeof(GameObject))
-				return Engine.all.Where(g => !g.destroyed && g.activeInHierarchy).Cast<T>().ToArray();
+				return Engine.all.Where(g => g.activeInHierarchy).Cast<T>().ToArray();
 			return Engine.SceneComponents(typeof(T)).Cast<T>().ToArray();
 		}
 	}

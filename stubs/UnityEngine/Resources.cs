@@ -83,6 +83,16 @@ namespace UnityEngine
 						go.SetActive(false);
 						continue;
 					}
+					if (token.StartsWith("layer=") || token.StartsWith("tag="))
+					{
+						string value = token.Substring(token.IndexOf('=') + 1);
+						int layer;
+						if (token[0] == 't')
+							go.tag = value;
+						else
+							go.layer = int.TryParse(value, out layer) ? layer : LayerMask.NameToLayer(value);
+						continue;
+					}
 					int open = token.IndexOf('(');
 					string typeName = open < 0 ? token : token.Substring(0, open);
 					Type type = FindType(typeName);

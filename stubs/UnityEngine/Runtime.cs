@@ -133,7 +133,7 @@ namespace UnityEngine
 	{
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
 			"Pawn", "Ground", "TouchCollider", "BodyCollider", "UITop", "Monopoly", "Refuge" };
-		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
+		public static int NameToLayer(string layerName) { return layerName == null ? -1 : Array.IndexOf(names, layerName); }
 	}
 
 	public static class PlayerPrefs
@@ -162,7 +162,11 @@ namespace UnityEngine
 		static readonly HttpClient http = new HttpClient();
 		readonly Task<byte[]> download;
 		Texture2D m_texture;
-		public WWW(string url) { download = http.GetByteArrayAsync(url); }
+		public WWW(string url)
+		{
+			try { download = http.GetByteArrayAsync(url); }
+			catch (Exception e) { download = Task.FromException<byte[]>(e); }
+		}
 		public bool isDone { get { return download.IsCompleted; } }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return System.Web.HttpUtility.UrlEncode(s); }

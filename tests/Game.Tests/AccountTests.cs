@@ -1,0 +1,51 @@
+using Xunit;
+
+// Issues 5 and 6: the start opens to the lobby, an account is made, and a second start logs straight in.
+public class AccountTests
+{
+	const string lobby = "ui_lobby/";
+	const string create = "tap " + lobby + "scrollview/grid/item_1\nwait 1\ntype " + lobby + "createAccount/nickname/input_nickname {0}\ntap " + lobby + "createAccount/btn_select_pawn\nwait 6\nscreen\n";
+
+	[Fact]
+	public void OpensToTheLobbysAccountCreation()
+	{
+		using (GameServer server = new GameServer())
+		{
+			string screen = GameRun.Start(server, GameRun.NewDataFolder(), "lobby1", "wait 5\nscreen\n");
+			Assert.Contains(lobby + "createAccount/nickname/input_nickname input:", screen);
+			Assert.Contains(lobby + "createAccount/btn_select_pawn", screen);
+			Assert.Contains(lobby + "scrollview/grid/item_2", screen);
+		}
+	}
+
+	[Fact]
+	public void CreatesAnAccountThenLogsInWithTheStoredOne()
+	{
+		using (GameServer server = new GameServer())
+		{
+			string data = GameRun.NewDataFolder();
+			string screen = GameRun.Start(server, data, "acc1", "wait 5\n" + string.Format(create, "Nemo"));
+			Assert.Contains("ui_game_main/bottom/desc/lbl_nick_level \"Nemo Lv.1\"", screen);
+			Assert.Contains("ui_station/lbl_fish_name", screen);
+			Assert.DoesNotContain(lobby + "createAccount", screen);
+
+			screen = GameRun.Start(server, data, "acc1", "wait 6\nscreen\n");
+			Assert.Contains("ui_game_main/bottom/desc/lbl_nick_level \"Nemo Lv.1\"", screen);
+			Assert.DoesNotContain(lobby + "createAccount", screen);
+		}
+	}
+
+	[Theory]
+	[InlineData("", "Please enter a nickname.")]
+	[InlineData("ABCDEFGHIJKLMNOPQRSTUVWXYZ", "too long")]
+	[InlineData("mybadword", "not allowed")]
+	public void RefusesABadNickname(string nickname, string message)
+	{
+		using (GameServer server = new GameServer())
+		{
+			string screen = GameRun.Start(server, GameRun.NewDataFolder(), "bad1", "wait 5\n" + string.Format(create, nickname));
+			Assert.Contains(lobby + "createAccount/btn_select_pawn", screen);
+			Assert.Contains(message, screen);
+		}
+	}
+}
