@@ -4,7 +4,6 @@ using Xunit;
 public class AccountTests
 {
 	const string lobby = "ui_lobby/";
-	const string create = "tap " + lobby + "scrollview/grid/item_1\nwait 1\ntype " + lobby + "createAccount/nickname/input_nickname {0}\ntap " + lobby + "createAccount/btn_select_pawn\nwait 6\nscreen\n";
 
 	[Fact]
 	public void OpensToTheLobbysAccountCreation()
@@ -24,7 +23,7 @@ public class AccountTests
 		using (GameServer server = new GameServer())
 		{
 			string data = GameRun.NewDataFolder();
-			string screen = GameRun.Start(server, data, "acc1", "wait 5\n" + string.Format(create, "Nemo"));
+			string screen = GameRun.Start(server, data, "acc1", GameRun.CreateAccount("Nemo") + "screen\n");
 			Assert.Contains("ui_game_main/bottom/desc/lbl_nick_level \"Nemo Lv.1\"", screen);
 			Assert.Contains("ui_station/lbl_fish_name", screen);
 			Assert.DoesNotContain(lobby + "createAccount", screen);
@@ -43,7 +42,7 @@ public class AccountTests
 	{
 		using (GameServer server = new GameServer())
 		{
-			string screen = GameRun.Start(server, GameRun.NewDataFolder(), "bad1", "wait 5\n" + string.Format(create, nickname));
+			string screen = GameRun.Start(server, GameRun.NewDataFolder(), "bad1", GameRun.CreateAccount(nickname) + "screen\n");
 			Assert.Contains(lobby + "createAccount/btn_select_pawn", screen);
 			Assert.Contains(message, screen);
 		}

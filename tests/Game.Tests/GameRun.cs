@@ -79,12 +79,18 @@ public static class GameRun
 		return dir;
 	}
 
+	// The commands that make an account with the second starter fish on a fresh device and land in the station.
+	public static string CreateAccount(string nickname)
+	{
+		return "wait 5\ntap ui_lobby/scrollview/grid/item_1\nwait 1\ntype ui_lobby/createAccount/nickname/input_nickname " + nickname + "\ntap ui_lobby/createAccount/btn_select_pawn\nwait 6\n";
+	}
+
 	// Runs the start with the script's lines on standard input and gives what it printed.
 	public static string Start(GameServer server, string data, string device, string script, int timeoutSeconds = 120)
 	{
 		string start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
 		Process process = Process.Start(new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
-			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+			WorkingDirectory = root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
 		StreamWriter log = new StreamWriter(Path.Combine(data, "start-" + device + ".log"), true);
 		process.ErrorDataReceived += (s, e) => { lock (log) log.WriteLine(e.Data); };
 		process.BeginErrorReadLine();
