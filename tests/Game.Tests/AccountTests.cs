@@ -25,7 +25,7 @@ public class AccountTests
 			string data = GameRun.NewDataFolder();
 			string screen = GameRun.Start(server, data, "acc1", GameRun.CreateAccount("Nemo") + "screen\n");
 			Assert.Contains("ui_game_main/bottom/desc/lbl_nick_level \"Nemo Lv.1\"", screen);
-			Assert.Contains("ui_station/lbl_fish_name", screen);
+			Assert.Contains("ui_station/lbl_fish_name \"Mackerel\"", screen);
 			Assert.DoesNotContain(lobby + "createAccount", screen);
 
 			screen = GameRun.Start(server, data, "acc1", "wait 6\nscreen\n");
