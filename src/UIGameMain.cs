@@ -98,7 +98,7 @@ public class UIGameMain : MonoBehaviour
 
     /// <summary>
     /// Keyed by the skill table Index. Dictionary.Add throws on a duplicate key, so a natural skill
-    /// that shares an index with a fixed skill would fail in Awake.
+    /// that shares an index with a fixed skill would fail in InitCharSkills.
     /// </summary>
     Dictionary<int, UISkillButton> skillButtons = new Dictionary<int, UISkillButton>();
 
@@ -221,44 +221,6 @@ public class UIGameMain : MonoBehaviour
             OnPortal);
         skillButtons.Add(skillButton.tblSkill.Index, skillButton);
 
-        TableChar tblChar = AccountInfo.pawnInfo.tblChar;
-
-        // A natural skill index of 0 or less means the character has none. The button is hidden
-        // and no dictionary entry is made.
-        if (tblChar.NaturalSkill1 > 0)
-        {
-            skillButton = new UISkillButton();
-            skillButton.Init(
-                tblChar.NaturalSkill1,
-                goRightButtons,
-                "btn_skill1",
-                "spr_cooltime",
-                OnSkill1);
-            skillButtons.Add(skillButton.tblSkill.Index, skillButton);
-        }
-        else
-        {
-            btn = Util.FindGameObject(goRightButtons, "btn_skill1");
-            btn.SetActive(false);
-        }
-
-        if (tblChar.NaturalSkill2 > 0)
-        {
-            skillButton = new UISkillButton();
-            skillButton.Init(
-                tblChar.NaturalSkill2,
-                goRightButtons,
-                "btn_skill2",
-                "spr_cooltime",
-                OnSkill2);
-            skillButtons.Add(skillButton.tblSkill.Index, skillButton);
-        }
-        else
-        {
-            btn = Util.FindGameObject(goRightButtons, "btn_skill2");
-            btn.SetActive(false);
-        }
-
         sprOverlay = Util.GetComponent<UISprite>(gameObject, "overlay");
         // Stretches the overlay to the full screen height so it covers the view on any aspect
         // ratio.
@@ -306,12 +268,67 @@ public class UIGameMain : MonoBehaviour
         InitUI();
     }
 
+    TableChar skillChar;
+
+    void InitCharSkills()
+    {
+        TableChar tblChar = AccountInfo.pawnInfo.tblChar;
+        // The buttons follow the fish chosen in the station: the last fish's own skills make way.
+        if (skillChar == tblChar)
+            return;
+        if (skillChar != null)
+        {
+            skillButtons.Remove(skillChar.NaturalSkill1);
+            skillButtons.Remove(skillChar.NaturalSkill2);
+        }
+        skillChar = tblChar;
+        GameObject btn = null;
+        UISkillButton skillButton = null;
+
+        // A natural skill index of 0 or less means the character has none. The button is hidden
+        // and no dictionary entry is made.
+        if (tblChar.NaturalSkill1 > 0)
+        {
+            skillButton = new UISkillButton();
+            skillButton.Init(
+                tblChar.NaturalSkill1,
+                goRightButtons,
+                "btn_skill1",
+                "spr_cooltime",
+                OnSkill1);
+            skillButtons.Add(skillButton.tblSkill.Index, skillButton);
+        }
+        else
+        {
+            btn = Util.FindGameObject(goRightButtons, "btn_skill1");
+            btn.SetActive(false);
+        }
+
+        if (tblChar.NaturalSkill2 > 0)
+        {
+            skillButton = new UISkillButton();
+            skillButton.Init(
+                tblChar.NaturalSkill2,
+                goRightButtons,
+                "btn_skill2",
+                "spr_cooltime",
+                OnSkill2);
+            skillButtons.Add(skillButton.tblSkill.Index, skillButton);
+        }
+        else
+        {
+            btn = Util.FindGameObject(goRightButtons, "btn_skill2");
+            btn.SetActive(false);
+        }
+    }
+
     /// <summary>
     /// Resets the HUD to match the current state: map entered or not, battle type, tutorial and
     /// guild. It is called on show, and on both start and stop of a PvP match.
     /// </summary>
     public void InitUI()
     {
+        InitCharSkills();
         lblTimer.gameObject.SetActive(false);
         lblNotice.gameObject.SetActive(false);
         lblGMNotice.gameObject.SetActive(false);
@@ -460,18 +477,17 @@ public class UIGameMain : MonoBehaviour
             ToggleMenu(false);
     }
 
-    /// <summary>
-    /// Start is called just before any of the
-    /// Update methods is called the first time.
-    /// </summary>
-    void Start()
-    {
-        coroutine = StartCoroutine(UpdateUIProc());
-    }
-
     void OnShow()
     {
         InitUI();
+        // Hiding stops the refresh loop and its count-ups, so each show starts it again and
+        // refills the counted widgets.
+        if (coroutine == null)
+        {
+            gold = league = -1;
+            weight = -1;
+            coroutine = StartCoroutine(UpdateUIProc());
+        }
     }
 
     void OnHide()

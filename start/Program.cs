@@ -53,6 +53,7 @@ public static class Program
 		Camera camera = mainCamera.AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = 5f;
+		mainCamera.transform.position = new Vector3(0f, 0f, -10f);
 		new GameObject("MainFrame").AddComponent<MainFrame>();
 
 		BlockingCollection<string> lines = new BlockingCollection<string>();
@@ -99,6 +100,7 @@ public static class Program
 	{
 		double start = clock.Elapsed.TotalSeconds;
 		EngineHost.RunFrame();
+		MapScenes.Update();
 		double left = frameSeconds - (clock.Elapsed.TotalSeconds - start);
 		if (left > 0)
 			Thread.Sleep(TimeSpan.FromSeconds(left));
@@ -196,7 +198,7 @@ public static class Program
 		{
 			if (component is UIWidget || component is UIButton || component is UIInput || component is UIToggle || component is UIProgressBar)
 				shown.Append(' ').Append(component.ToString());
-			else if (component is Pawn)
+			else if (component is PawnFsm)
 				shown.AppendFormat(CultureInfo.InvariantCulture, " at ({0:0.00}, {1:0.00})", go.transform.position.x, go.transform.position.y);
 		}
 		if (shown.Length > 0 && path != null)

@@ -78,7 +78,7 @@ function newAccount(uid, channelId, deviceID, nickname, fish) {
 		passives: {}, gold: 0, lastUseFish: fish, level: 1, statTotal: 0, statLeftPoint: 0, statSpeedPoint: 0, statAgilityPoint: 0, statGrowthPoint: 0,
 		weight: 0, weightMax: 0, weightWeek: 0, weightStack: 0, playerFishes: [fish], achieves: {}, rewardEarnWeightIndex: 0,
 		kakaoFriendInviteCount: 0, kakaoFriendInvites: {}, gotEventReward: false, gameNotifyOff: false, reviewState: 0, hasFirstBuy: false,
-		lifeTimeItems: [], items: {}, gm: 0, killCount: 0, kills: 0, deaths: 0, dead: false, mails: [], revenges: [],
+		lifeTimeItems: [], items: {}, usedItems: [], gm: 0, killCount: 0, kills: 0, deaths: 0, dead: false, mails: [], revenges: [],
 		attendance: { week: 0, count: 0, day: -1 }, guild: null, rgid: '', map: 0, room: null, league: 1, socket: null
 	};
 	a.weight = a.weightMax = a.weightWeek = defaultWeight(a);
@@ -119,13 +119,17 @@ function joinRoom(a) {
 	if (!rooms.has(key)) rooms.set(key, new Set());
 	for (const b of rooms.get(key)) { send(a, 'join', [1, 0, otherInfo(b)]); send(b, 'join', [1, 0, otherInfo(a)]); }
 	rooms.get(key).add(a);
-	if (a.battle && a.battle.a === a) send(a.battle.d, 'begin_battle', [a.battle.type, a.battle.end]);
+	const b = a.battle, g = npcsOf(a);
+	if (g) for (const n of g.npcs.values()) send(a, 'join', npcJoin(n));
+	else if (b && b.a === a) b.npcs = npcGroup(a.map, () => [b.a, b.d].filter(x => x.battle === b && x.room));
+	else if (mapType(a.map) === 2) roomNpcs.set(key, npcGroup(a.map, () => [...(rooms.get(key) || [])]));
+	if (b && b.a === a) send(b.d, 'begin_battle', [b.type, b.end]);
 }
 function leaveRoom(a, reason, silent) {
 	if (!a.room) return;
 	const set = rooms.get(a.room);
 	set.delete(a);
-	if (!set.size) rooms.delete(a.room);
+	if (!set.size) { rooms.delete(a.room); endNpcs(roomNpcs.get(a.room)); roomNpcs.delete(a.room); }
 	if (!silent) for (const b of set) send(b, 'leave', [a.sid, reason]);
 	a.room = null;
 }
@@ -142,12 +146,91 @@ function startBattle(inv, tgt, type) {
 // At the end of time the one with more kills wins; one who leaves the map loses, and only the other hears of it.
 function endBattle(b, loser) {
 	clearTimeout(b.timer);
+	endNpcs(b.npcs);
 	const k = x => b.kills.get(x) || 0;
 	for (const [x, o] of [[b.a, b.d], [b.d, b.a]]) {
 		if (x.battle !== b) continue;
 		x.battle = null;
 		if (x !== loser) send(x, 'end_battle', [loser ? 1 : k(x) > k(o) ? 1 : k(x) < k(o) ? 2 : 0, x.map]);
 	}
+}
+
+// ---- server NPCs: the prey the server keeps where clients spawn none (a Free map's room, a PvP battle) ----
+// Each swims to a random point every patrol interval; one that attacks chases a lighter fish in its alert range and eats it.
+const roomNpcs = new Map(), dist = (p, q) => Math.hypot(q[0] - p[0], q[1] - p[1]);
+const along = (p, q, len) => { const d = dist(p, q), k = d ? Math.min(1, len / d) : 1; return [p[0] + (q[0] - p[0]) * k, p[1] + (q[1] - p[1]) * k]; };
+const angleTo = (p, q) => Math.atan2(p[0] - q[0], q[1] - p[1]) * 180 / Math.PI; // 0 faces up, as the client turns fish
+const npcAt = n => along(n.from, n.to, n.speed * (now() - n.t0) / 1000);
+const userAt = a => { const [p, , v, , , d, , st, t] = a.move; return st ? along(p, d, v * (now() - t) / 1000) : p; };
+const npcsOf = a => a.battle ? a.battle.npcs : roomNpcs.get(a.room);
+const npcJoin = n => [1, 1, [n.sid, n.idx, npcAt(n), +n.c.scale || 1, angleTo(n.from, n.to)]];
+const toGroup = (g, ev, arr) => { for (const x of g.who()) send(x, ev, arr); };
+function npcGroup(map, who) {
+	const g = { map, who, npcs: new Map(), last: {} };
+	g.timer = setInterval(() => tickNpcs(g), 500);
+	return g;
+}
+function endNpcs(g) {
+	if (!g) return;
+	clearInterval(g.timer);
+	for (const n of g.npcs.values()) toGroup(g, 'leave', [n.sid, 1]);
+}
+function swim(g, n, to, target = '') {
+	const at = npcAt(n), t = now();
+	Object.assign(n, { from: at, to, t0: t });
+	const msg = JSON.stringify([n.sid, at, n.speed, n.speed, angleTo(at, to), +n.c.turningspeed, to, target, 2, t]);
+	for (const x of g.who()) if (x.socket) x.socket.emit('move', msg);
+}
+function tickNpcs(g) {
+	const who = g.who().filter(x => !x.dead), t = now(), size = +(row('map', g.map) || {}).size || 20;
+	if (!who.length) return;
+	// The growth step of the lightest fish there picks the spawn rows: each keeps its count, one more every spawn time.
+	const gi = +growthRow(Math.min(...who.map(x => x.weight))).index;
+	for (const r of table('spawn').filter(r => +r.index === gi)) {
+		const k = gi + '/' + r.npcid, c = fishRow(r.npcid);
+		let missing = +r.maxcount - [...g.npcs.values()].filter(n => n.idx === +r.npcid).length;
+		if (!c || missing <= 0 || t - (g.last[k] || 0) < +r.spawntime * 1000) continue;
+		if (g.last[k]) missing = 1;
+		g.last[k] = t;
+		while (missing--) {
+			const a = Math.random() * 2 * Math.PI, d = Math.sqrt(Math.random()) * size * 0.9, p = [d * Math.cos(a), d * Math.sin(a)];
+			const n = { sid: 'n' + ++seq, idx: +r.npcid, c, weight: +c.weight, speed: +c.speed, from: p, to: p, t0: t, next: 0 };
+			g.npcs.set(n.sid, n);
+			toGroup(g, 'join', npcJoin(n));
+		}
+	}
+	for (const n of g.npcs.values()) {
+		const at = npcAt(n), prey = +n.c.alertreaction === 3 && who.filter(x => x.weight < n.weight && !x.protect && !shielded(x))
+			.map(x => [x, userAt(x)]).filter(([x, p]) => dist(at, p) <= +n.c.alertrange).sort((x, y) => dist(at, x[1]) - dist(at, y[1]))[0];
+		if (prey && dist(at, prey[1]) < 1) npcBite(g, n, prey[0]);
+		else if (prey) { if (n.target !== prey[0].sid) swim(g, n, prey[1], n.target = prey[0].sid); else n.to = prey[1]; }
+		else if (t >= n.next) {
+			n.next = t + +n.c.patrolinterval * 1000;
+			n.target = '';
+			const d = +n.c.patroldistancemin + Math.random() * (+n.c.patroldistancemax - +n.c.patroldistancemin), a = Math.random() * 2 * Math.PI;
+			const to = [at[0] + d * Math.cos(a), at[1] + d * Math.sin(a)];
+			swim(g, n, dist([0, 0], to) > size ? along(at, [0, 0], d) : to);
+		}
+	}
+}
+// A fish bitten in a battle comes back lighter at once; elsewhere it dies.
+function npcBite(g, n, prey) {
+	const pvp = !!prey.battle, take = prey.weight;
+	if (pvp) { prey.weight = defaultWeight(prey); prey.protect = true; }
+	toRoom(prey, 'bump', [1, true, !pvp, n.sid, prey.sid, n.weight, pvp ? prey.weight : 0, take, 0, 0, now()]);
+	if (pvp) toRoom(prey, 'auto_revival', [prey.sid, prey.weight]);
+	else die(prey, null);
+}
+function eatNpc(a, g, n) {
+	if (a.weight <= n.weight) return;
+	g.npcs.delete(n.sid);
+	const reward = Math.max(1, Math.round((+n.c.rewardweight || n.weight) * growthRate(a)));
+	gain(a, reward);
+	a.kills++;
+	a.killCount++;
+	toRoom(a, 'bump', [1, true, true, a.sid, n.sid, a.weight, 0, n.weight, reward, 0, now()]);
+	send(a, 'kill_count', [a.killCount]);
+	afterGain(a);
 }
 function enterMap(a, m, type = mapBattleType(m), end = null) {
 	a.map = m;
@@ -163,6 +246,7 @@ function gain(a, w) {
 }
 function afterGain(a) {
 	checkRewardByWeight(a);
+	pushRanks();
 	const l = leagueOf(a.weight);
 	if (l > a.league) {
 		a.league = l;
@@ -270,8 +354,10 @@ H.login = (s, [loginType, channelId, uid, uniqueID, deviceID, invadeType, target
 	send(a, 'special_events', [table('specialevent').filter(r => !(a.hasFirstBuy && +r.specialeventtype === 2)).map(r => +r.index)]);
 	send(a, 'game_notice', [gameNotice.title, gameNotice.contents]);
 	send(a, 'ranking_state', [3]);
+	a.rank = 0;
+	pushRanks();
 	const g = guilds.get(a.guild);
-	if (g) { send(a, 'guild_chat_data', [g.chat]); syncGuild(g, a); }
+	if (g) { send(a, 'guild_chat_data', [g.chat]); syncGuild(g); }
 	const inv = a.invade, t = inv && +invadeType && inv.target === target && accounts.get(target);
 	a.invade = null;
 	if (t && t.socket && t.room && !t.dead && !t.battle && !a.dead) {
@@ -283,17 +369,16 @@ H.login = (s, [loginType, channelId, uid, uniqueID, deviceID, invadeType, target
 function pushAttendance(a) {
 	const day = Math.floor(now() / DAY), ws = weekStart();
 	if (a.attendance.week !== ws) a.attendance = { week: ws, count: 0, day: -1 };
-	if (a.attendance.day === day || a.attendance.count >= ATTENDANCE_GOLD.length) return;
+	let gold = 0; // the calendar comes with every login, today's gold with the first one of the day
+	if (a.attendance.day !== day && a.attendance.count < ATTENDANCE_GOLD.length) a.gold += gold = ATTENDANCE_GOLD[a.attendance.count++];
 	a.attendance.day = day;
-	const gold = ATTENDANCE_GOLD[a.attendance.count++];
-	a.gold += gold;
 	send(a, 'attendance', [1, a.attendance.count, a.gold, gold, ws, ws + 6 * DAY, ATTENDANCE_GOLD]);
 }
 H.unlink_kakao = (s, p, a) => { a.uid = null; };
 H.gcm_token = (s, [token], a) => { a.gcmToken = token; };
 H.game_notify = (s, [off], a) => { a.gameNotifyOff = !!off; };
 H.review_state = (s, [state], a) => { a.reviewState = +state || 0; send(a, 'review_state', [a.reviewState, 0]); };
-H.tutorial = (s, [index], a) => { a.tutorial = +index; };
+H.tutorial = (s, [index], a) => { a.tutorial = +index; console.log('tutorial', a.nickname, a.tutorial); };
 H.Hk = H.ping3 = (s, p, a) => console.log('client reports a cheat:', a.nickname);
 H.check_ping = s => emitS(s, 'check_ping', []);
 
@@ -342,11 +427,14 @@ H.passive_up = (s, [idx], a) => {
 H.use_item = (s, [idx], a) => {
 	const t = row('item', idx);
 	if (!t) return send(a, 'use_item', [2900]);
-	const has = (a.items[idx] || 0) > 0, gold = has ? 0 : +t.consumegold || 0;
+	// An item is paid once a life: its use again (the auto shield's) is free.
+	const again = a.usedItems.includes(+idx), has = !again && (a.items[idx] || 0) > 0, gold = has || again ? 0 : +t.consumegold || 0;
 	if (a.gold < gold) return send(a, 'use_item', [2900]);
 	if (has) a.items[idx]--;
+	if (!again) a.usedItems.push(+idx);
 	a.gold -= gold;
 	send(a, 'use_item', [1, +idx, has ? 1 : 0, gold, a.gold]);
+	if (a.room) giveBuff(a, (row('skill', t.skillindex) || {}).buff);
 };
 H.event_code = (s, [code], a) => {
 	const c = coupons.get(String(code || '').toLowerCase().replace(/-/g, ''));
@@ -372,6 +460,7 @@ H.revival = (s, [type], a) => {
 	}
 	quit(a, 0);
 	a.gold -= gold;
+	a.usedItems = [];
 	if (a.dead) a.rewardEarnWeightIndex = 0;
 	a.dead = false;
 	a.weight = w;
@@ -404,7 +493,7 @@ H.move = (s, p, a) => {
 	const msg = JSON.stringify([a.sid, ...p.slice(0, 9)]);
 	for (const b of peers(a)) if (b.socket) b.socket.emit('move', msg);
 };
-H.bump = (s, [isServer, def], a) => {
+H.bump = (s, [isServer, def], a) => { console.log("DBG bump", a.nickname, isServer, def, a.room, a.dead, a.weight);
 	if (!a.room || a.dead) return;
 	if (!isServer) { // a fish the client spawned itself: eaten whole
 		const n = fishRow(def);
@@ -419,9 +508,11 @@ H.bump = (s, [isServer, def], a) => {
 		send(a, 'kill_count', [a.killCount]);
 		return afterGain(a);
 	}
-	const d = peers(a).find(b => b.sid === def);
+	const g = npcsOf(a), d = peers(a).find(b => b.sid === def);
+	if (g && g.npcs.has(def)) return eatNpc(a, g, g.npcs.get(def));
 	if (!d || d.dead || d.protect || a.protect || a.weight === d.weight) return;
 	const [eater, prey] = a.weight > d.weight ? [a, d] : [d, a]; // the heavier fish eats the lighter one, whoever bit
+	if (shielded(prey)) return;
 	const take = prey.weight, reward = Math.max(1, Math.round(take * growthRate(eater))), b = eater.battle;
 	const pvp = b && b === prey.battle;
 	gain(eater, reward);
@@ -434,6 +525,8 @@ H.bump = (s, [isServer, def], a) => {
 	}
 	toRoom(eater, 'bump', [1, true, !pvp, eater.sid, prey.sid, eater.weight, pvp ? prey.weight : 0, take, reward, 0, now()]);
 	send(eater, 'kill_count', [eater.killCount]);
+	const bite = +(fishRow(prey.lastUseFish) || {}).sellinggold || 0; // a player's fish pays what it sells for
+	if (bite) { addGold(eater, bite); send(eater, 'reward_bite_in_map', [1, bite]); }
 	if (pvp) toRoom(prey, 'auto_revival', [prey.sid, prey.weight]);
 	else die(prey, eater);
 	afterGain(eater);
@@ -463,28 +556,36 @@ H.use_skill = (s, [idx, pos, angle, targets], a) => {
 	if (a.gold < gold) return send(a, 'use_skill', [2900]);
 	a.gold -= gold;
 	toRoom(a, 'use_skill', [1, a.sid, +idx, gold, pos, angle]);
-	const buff = row('buff', t.buff);
-	if (!buff) return;
-	const until = now() + Math.round((+buff.duration || 0) * 1000), room = [a, ...peers(a)];
+	const room = [a, ...peers(a)];
 	for (const sid of Array.isArray(targets) && targets.length ? targets : [a.sid]) {
 		const x = room.find(b => b.sid === sid);
-		if (!x) continue;
-		x.buffs = liveBuffs(x).filter(b => b[0] !== +buff.index).concat([[+buff.index, until]]);
-		toRoom(a, 'add_buff', [x.sid, +buff.index, until]);
+		if (x) giveBuff(x, t.buff);
 	}
 };
+function giveBuff(x, idx) { // x and its room hear of the buff; it ends on its own on each client
+	const buff = row('buff', idx);
+	if (!buff) return;
+	const until = now() + Math.round((+buff.duration || 0) * 1000);
+	x.buffs = liveBuffs(x).filter(b => b[0] !== +buff.index).concat([[+buff.index, until]]);
+	toRoom(x, 'add_buff', [x.sid, +buff.index, until]);
+}
+const shielded = x => liveBuffs(x).some(b => [3, 18].includes(+(row('buff', b[0]) || {}).affecttype)); // Shield, AutoShield
 H.remove_buff = (s, [affect], a) => {
 	a.buffs = liveBuffs(a).filter(b => +(row('buff', b[0]) || {}).affecttype !== +affect);
 	for (const b of peers(a)) send(b, 'remove_buff', [a.sid, +affect]);
 };
 const weekRanking = () => [...accounts.values()].sort((x, y) => y.weightStack - x.weightStack || y.weight - x.weight);
 H.my_rank = (s, p, a) => send(a, 'my_rank', [1, weekRanking().indexOf(a) + 1]);
+// Whoever is online hears of a change of their place in the week's ranking (the HUD shows it).
+const pushRanks = () => weekRanking().forEach((x, i) => { if (x.socket && x.rank !== i + 1) send(x, 'my_rank', [1, x.rank = i + 1]); });
 H.realtime_rank = (s, p, a) => {
 	const list = online().filter(x => x.room && !x.dead).sort((x, y) => y.weight - x.weight).slice(0, 20);
 	send(a, 'realtime_rank', [1, list.map(x => [x.uniqueID, x.nickname, x.weight, x.lastUseFish, x.killCount])]);
 };
-H.week_rank = (s, p, a) => send(a, 'week_rank', [1, weekRanking().slice(0, 100).map(x =>
-	({ _id: x.uniqueID, nickname: x.nickname, weightStack: x.weightStack, killCount: x.killCount }))]);
+H.week_rank = (s, p, a) => {
+	H.my_rank(s, p, a); // the own row of the weekly list shows it
+	send(a, 'week_rank', [1, weekRanking().slice(0, 100).map(x => ({ _id: x.uniqueID, nickname: x.nickname, weightStack: x.weightStack, killCount: x.killCount }))]);
+};
 function weekReset() {
 	const rows = table('weekranking');
 	weekRanking().filter(a => a.weightStack > 0).forEach((a, i) => {
@@ -738,12 +839,17 @@ H.chat = (s, [type, text], a) => {
 	for (const m of g.members) send(accounts.get(m.uid), 'chat', [c]);
 };
 
-// ---- operator console (stdin): gm TEXT | notice TITLE|TEXT | coupon CODE [FISH] | reset ----
+// ---- operator console (stdin): gm TEXT | notice TITLE|TEXT | coupon CODE [FISH] | stat NICK N | grow NICK KG | reset ----
 readline.createInterface({ input: process.stdin }).on('line', line => {
 	const [cmd, ...rest] = line.trim().split(' '), text = rest.join(' ');
 	if (cmd === 'gm') for (const a of online()) send(a, 'gm_notice', [text, 1, G('GM_MSG_DURATION') || 5]);
 	else if (cmd === 'notice') [gameNotice.title, gameNotice.contents = ''] = text.split('|');
 	else if (cmd === 'coupon' && rest[0]) coupons.set(rest[0].toLowerCase().replace(/-/g, ''), { type: 3, fish: +rest[1] || 0, used: false });
+	else if (cmd === 'stat' && rest[1]) { const a = [...accounts.values()].find(x => x.nickname === rest[0]); if (a) addStat(a, +rest[1] || 0); }
+	else if (cmd === 'grow' && rest[1]) { // weight given in the map, as if eaten there
+		const a = online().find(x => x.nickname === rest[0] && x.room), w = +rest[1] || 0;
+		if (a) { gain(a, w); toRoom(a, 'inc_weight', [w, a.weight, a.sid]); afterGain(a); }
+	}
 	else if (cmd === 'reset') weekReset();
 });
 console.log(`front on ${PORT}, game on ${GAME_PORT}`);

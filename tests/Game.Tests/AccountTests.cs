@@ -10,7 +10,8 @@ public class AccountTests
 	{
 		using (GameServer server = new GameServer())
 		{
-			string screen = GameRun.Start(server, GameRun.NewDataFolder(), "lobby1", "wait 5\nscreen\n");
+			string screen = GameRun.Start(server, GameRun.NewDataFolder(), "lobby1", "wait 0.5\nscreen\nwait 5\nscreen\n");
+			Assert.Contains("ui_intro/tex_logo_stick", screen);
 			Assert.Contains(lobby + "createAccount/nickname/input_nickname input:", screen);
 			Assert.Contains(lobby + "createAccount/btn_select_pawn", screen);
 			Assert.Contains(lobby + "scrollview/grid/item_2", screen);

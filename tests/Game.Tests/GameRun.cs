@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -9,6 +10,8 @@ using System.Threading;
 public sealed class GameServer : IDisposable
 {
 	public readonly int port;
+	// What the server printed on its console, a line each.
+	public readonly List<string> output = new List<string>();
 	readonly Process process;
 
 	public GameServer()
@@ -16,8 +19,8 @@ public sealed class GameServer : IDisposable
 		port = FreePortPair();
 		process = Process.Start(new ProcessStartInfo("node", $"server.js --port {port}") {
 			WorkingDirectory = Path.Combine(GameRun.root, "stubs", "server"),
-			RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
-		process.OutputDataReceived += (s, e) => { };
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+		process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
 		process.ErrorDataReceived += (s, e) => { };
 		process.BeginOutputReadLine();
 		process.BeginErrorReadLine();
@@ -42,6 +45,13 @@ public sealed class GameServer : IDisposable
 			if (port < 65000 && !Listening(port + 1))
 				return port;
 		}
+	}
+
+	// An operator command on the server's console (see the top of server.js), e.g. "gm TEXT".
+	public void Command(string line)
+	{
+		process.StandardInput.WriteLine(line);
+		process.StandardInput.Flush();
 	}
 
 	public void Dispose()
