@@ -20,7 +20,8 @@ public static class MapScenes
 		if (table == null)
 			return;
 
-		// The water to touch (Ground layer) spreads past the map's edge; spawn regions A-D lie in its four quarters.
+		// The water to touch (Ground layer) spreads past the map's edge (radius Size round the middle); spawn regions A-D
+		// sit in the map's four quarters, half its size out, so what spawns within half the size of them stays inside.
 		map = new GameObject("Map");
 		GameObject ground = new GameObject("ground");
 		ground.layer = Defines.layerGround;

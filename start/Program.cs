@@ -178,9 +178,19 @@ public static class Program
 		return true;
 	}
 
+	// Where several objects on the path share a name, the active one is meant: `screen` shows only those.
 	static GameObject Find(string path)
 	{
-		Transform found = uiRoot.transform.Find(path);
+		Transform found = uiRoot.transform;
+		foreach (string name in path.Split('/'))
+		{
+			Transform next = null;
+			foreach (Transform child in found)
+				if (child.name == name && (next == null || !next.gameObject.activeInHierarchy))
+					next = child;
+			if ((found = next) == null)
+				break;
+		}
 		if (found == null || !found.gameObject.activeInHierarchy)
 		{
 			Console.WriteLine((found == null ? "not found: " : "not active: ") + path);

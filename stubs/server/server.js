@@ -493,7 +493,7 @@ H.move = (s, p, a) => {
 	const msg = JSON.stringify([a.sid, ...p.slice(0, 9)]);
 	for (const b of peers(a)) if (b.socket) b.socket.emit('move', msg);
 };
-H.bump = (s, [isServer, def], a) => { console.log("DBG bump", a.nickname, isServer, def, a.room, a.dead, a.weight);
+H.bump = (s, [isServer, def], a) => {
 	if (!a.room || a.dead) return;
 	if (!isServer) { // a fish the client spawned itself: eaten whole
 		const n = fishRow(def);

@@ -4,7 +4,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
+using System.Globalization;
 
 // Runs the server stand-in and the start as the README does, feeding the start a command script.
 public sealed class GameServer : IDisposable
@@ -96,11 +100,13 @@ public static class GameRun
 	}
 
 	// Runs the start with the script's lines on standard input and gives what it printed.
-	public static string Start(GameServer server, string data, string device, string script, int timeoutSeconds = 120)
+	public static string Start(GameServer server, string data, string device, string script, int timeoutSeconds = 120, Action<ProcessStartInfo> setup = null)
 	{
 		string start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
-		Process process = Process.Start(new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
-			WorkingDirectory = root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
+			WorkingDirectory = root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+		setup?.Invoke(info);
+		Process process = Process.Start(info);
 		StreamWriter log = new StreamWriter(Path.Combine(data, "start-" + device + ".log"), true);
 		process.ErrorDataReceived += (s, e) => { lock (log) log.WriteLine(e.Data); };
 		process.BeginErrorReadLine();
@@ -112,5 +118,65 @@ public static class GameRun
 		process.WaitForExit();
 		lock (log) log.Dispose();
 		return output.Result;
+	}
+}
+
+// A start typed to line by line: each screen is read before going on, to touch fish where they swim.
+public sealed class Live : IDisposable
+{
+	public readonly string data = GameRun.NewDataFolder();
+	readonly Process process;
+
+	public Live(GameServer server, string device)
+	{
+		string start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
+		process = Process.Start(new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
+			WorkingDirectory = GameRun.root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+		string log = Path.Combine(data, "start-" + device + ".log");
+		process.ErrorDataReceived += (s, e) => { lock (process) File.AppendAllText(log, e.Data + "\n"); };
+		process.BeginErrorReadLine();
+		Task.Delay(TimeSpan.FromMinutes(5)).ContinueWith(t => { try { process.Kill(true); } catch (InvalidOperationException) { } });
+	}
+
+	public void Type(string lines)
+	{
+		process.StandardInput.Write(lines.Replace("\r", string.Empty).TrimEnd() + "\n");
+		process.StandardInput.Flush();
+	}
+
+	// What `screen` prints once the lines typed before it (and these) have run.
+	public string Screen(string lines = "")
+	{
+		Type(lines + "screen");
+		StringBuilder shown = new StringBuilder();
+		string line;
+		while ((line = process.StandardOutput.ReadLine()) != null && line != "--- screen") { }
+		while ((line = process.StandardOutput.ReadLine()) != null && line != "---")
+			shown.AppendLine(line);
+		return shown.ToString();
+	}
+
+	// Where `screen` shows the pawn, or null.
+	public static float[] At(string screen, string pawn)
+	{
+		Match m = Regex.Match(screen, "^" + pawn + @"\(Clone\) at \((-?[\d.]+), (-?[\d.]+)\)", RegexOptions.Multiline);
+		return m.Success ? new[] { Num(m.Groups[1].Value), Num(m.Groups[2].Value) } : null;
+	}
+
+	public static float Num(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
+
+	// The HUD's weight, or -1.
+	public static float Weight(string screen)
+	{
+		Match m = Regex.Match(screen, "lbl_weight \"([\\d.]+)\"");
+		return m.Success ? Num(m.Groups[1].Value) : -1f;
+	}
+
+	public void Dispose()
+	{
+		try { Type("quit"); } catch (IOException) { }
+		if (!process.WaitForExit(10000))
+			process.Kill(true);
+		process.Dispose();
 	}
 }

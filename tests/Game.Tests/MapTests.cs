@@ -11,67 +11,10 @@ using Xunit;
 // Issue 8: into the map from the station, steer, chase, eat and grow, be eaten, the results, revival and back to the station.
 public class MapTests
 {
-	// A start typed to line by line: each screen is read before going on, to touch fish where they swim.
-	sealed class Live : IDisposable
-	{
-		public readonly string data = GameRun.NewDataFolder();
-		readonly Process process;
-
-		public Live(GameServer server, string device)
-		{
-			string start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
-			process = Process.Start(new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
-				WorkingDirectory = GameRun.root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
-			string log = Path.Combine(data, "start-" + device + ".log");
-			process.ErrorDataReceived += (s, e) => { lock (process) File.AppendAllText(log, e.Data + "\n"); };
-			process.BeginErrorReadLine();
-			Task.Delay(TimeSpan.FromMinutes(5)).ContinueWith(t => { try { process.Kill(true); } catch (InvalidOperationException) { } });
-		}
-
-		public void Type(string lines)
-		{
-			process.StandardInput.Write(lines.Replace("\r", string.Empty).TrimEnd() + "\n");
-			process.StandardInput.Flush();
-		}
-
-		// What `screen` prints once the lines typed before it have run.
-		public string Screen()
-		{
-			Type("screen");
-			StringBuilder shown = new StringBuilder();
-			string line;
-			while ((line = process.StandardOutput.ReadLine()) != null && line != "--- screen") { }
-			while ((line = process.StandardOutput.ReadLine()) != null && line != "---")
-				shown.AppendLine(line);
-			return shown.ToString();
-		}
-
-		public void Dispose()
-		{
-			try { Type("quit"); } catch (IOException) { }
-			if (!process.WaitForExit(10000))
-				process.Kill(true);
-			process.Dispose();
-		}
-	}
-
 	// Below 100 kg the growth table's camera shows 16 units on the screen's 720 pixels.
 	const float pixelsPerUnit = 45f;
 	// Prey a 10 kg fish outgrows, with their npc table weights (the third puffs up to twice its 12 kg when alerted).
 	static readonly (string name, float weight)[] npcs = { ("npc_1001", 2f), ("npc_1002", 5f), ("npc_1003", 24f) };
-
-	static float[] At(string screen, string pawn)
-	{
-		Match m = Regex.Match(screen, "^" + pawn + @"\(Clone\) at \((-?[\d.]+), (-?[\d.]+)\)", RegexOptions.Multiline);
-		return m.Success ? new[] { Num(m.Groups[1].Value), Num(m.Groups[2].Value) } : null;
-	}
-
-	static float Num(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
-
-	static float Weight(string screen)
-	{
-		return Num(Regex.Match(screen, "lbl_weight \"([\\d.]+)\"").Groups[1].Value);
-	}
 
 	static float Distance(float[] a, float[] b) { return (float)Math.Sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[1] - b[1]) * (a[1] - b[1])); }
 
@@ -87,19 +30,34 @@ public class MapTests
 	static string Hunt(Live game, string fish, float goal)
 	{
 		string screen = game.Screen();
-		float[] me = At(screen, fish);
+		float[] me = Live.At(screen, fish);
 		if (me == null)
 			return null;
-		float weight = Weight(screen);
+		float weight = Live.Weight(screen);
 		if (weight >= goal)
 			return screen;
 		float[] prey = npcs.Where(n => n.weight < weight)
-			.SelectMany(n => Regex.Matches(screen, "^" + n.name + @"\(Clone\) at .*$", RegexOptions.Multiline).Select(m => At(m.Value, n.name)))
+			.SelectMany(n => Regex.Matches(screen, "^" + n.name + @"\(Clone\) at .*$", RegexOptions.Multiline).Select(m => Live.At(m.Value, n.name)))
 			.Where(p => Distance(p, me) > 1.5f).OrderBy(p => Distance(p, me)).FirstOrDefault();
 		if (prey != null)
 			Touch(game, me, prey);
 		game.Type("wait 1");
 		return null;
+	}
+
+	// Touches the other fish `to` for the player's `fish`, a few times, until the screen is `done`.
+	static string Attack(Live game, string fish, string to, Func<string, bool> done)
+	{
+		string screen = game.Screen();
+		for (int i = 0; i < 4 && !done(screen); i++)
+		{
+			float[] me = Live.At(screen, fish), it = Live.At(screen, to);
+			if (me != null && it != null)
+				Touch(game, me, it);
+			game.Type("wait 3");
+			screen = game.Screen();
+		}
+		return screen;
 	}
 
 	[Fact]
@@ -114,22 +72,24 @@ public class MapTests
 			Assert.Contains("ui_game_main/top/btn_station", screen);
 			Assert.DoesNotContain("ui_station/", screen);
 			Assert.True(Regex.Matches(screen, @"^npc_\d+\(Clone\) at", RegexOptions.Multiline).Count >= 5, screen);
-			float[] start = At(screen, "fish_201");
+			float[] start = Live.At(screen, "fish_201");
 			Assert.NotEqual(new[] { 0f, 0f }, start);
 			game.Type("wait 1");
 			string later = game.Screen();
 			Assert.NotEqual(Regex.Matches(screen, "^npc_.*$", RegexOptions.Multiline).Select(m => m.Value), Regex.Matches(later, "^npc_.*$", RegexOptions.Multiline).Select(m => m.Value));
 
-			// G02, G04, G05: a touched lighter fish is chased and eaten, and the weight grows.
-			float weight = Weight(later) + 2f;
+			// G02, G04, G05: once a touch has stopped the automatic hunt, touched lighter fish are chased and eaten, and the weight grows.
+			Hunt(game, "fish_201", float.MaxValue);
+			game.Type("wait 2");
+			float weight = Live.Weight(game.Screen()) + 2f;
 			for (int i = 0; i < 20 && Hunt(game, "fish_201", weight) == null; i++) { }
-			Assert.True(Weight(game.Screen()) >= weight);
+			Assert.True(Live.Weight(game.Screen()) >= weight);
 
 			// G01, G18, G03: steering right with the camera following runs on to the map's edge (size 40) and no further.
 			screen = game.Screen();
-			start = At(screen, "fish_201");
+			start = Live.At(screen, "fish_201");
 			game.Type("touch 1100 360\nwait 12\nrelease\nwait 1");
-			float[] end = At(game.Screen(), "fish_201");
+			float[] end = Live.At(game.Screen(), "fish_201");
 			Assert.True(end[0] > start[0] + 11f && Distance(end, new[] { 0f, 0f }) is > 30f and < 41f, $"{start[0]} -> {end[0]}, {end[1]}");
 
 			// J37: the station button leaves the map.
@@ -148,8 +108,8 @@ public class MapTests
 		using (Live small = new Live(server, "small1"))
 		{
 			big.Type(GameRun.CreateAccount("Big") + "tap ui_station/btn_start_default\nwait 6");
-			// The small one reserves an item (30 of its 100 gold at the map's entry).
-			small.Type(GameRun.CreateAccount("Small").Replace("item_1", "item_2") + "tap ui_station/spr_back_item/btn_0\ntap ui_station/btn_start_default\nwait 6");
+			// The small one reserves an item (40 of its 100 gold at the map's entry).
+			small.Type(GameRun.CreateAccount("Small").Replace("item_1", "item_2") + "tap ui_station/spr_back_item/btn_1\ntap ui_station/btn_start_default\nwait 6");
 			string bigScreen = null, smallScreen = null;
 			for (int i = 0; i < 150 && (bigScreen == null || smallScreen == null); i++)
 			{
@@ -163,18 +123,12 @@ public class MapTests
 			Assert.Contains("lbl_gold \"130\"", big.Screen());
 
 			// G06: the small fish goes for the big one and is eaten.
-			for (int i = 0; i < 3 && !smallScreen.Contains("ui_reward_dead/"); i++)
-			{
-				smallScreen = small.Screen();
-				Touch(small, At(smallScreen, "fish_301"), At(smallScreen, "fish_201"));
-				small.Type("wait 5");
-				smallScreen = small.Screen();
-			}
+			smallScreen = Attack(small, "fish_301", "fish_201", x => x.Contains("ui_reward_dead/"));
 			// J58: the run's results.
 			Assert.Contains("ui_reward_dead/title/Label \"Level 2\"", smallScreen);
 			Assert.Contains("ui_reward_dead/lbl_desc \"Small, you were eaten!\"", smallScreen);
 			Assert.Contains("ui_reward_dead/spr_stat/lbl_stat \"1\"", smallScreen);
-			Assert.True(Weight(big.Screen()) >= 70f);
+			Assert.True(Live.Weight(big.Screen()) >= 70f);
 
 			// J59: the screenshot is saved.
 			small.Type("tap ui_reward_dead/screenshot/btn_save_screenshot\nwait 0.5");
@@ -188,7 +142,7 @@ public class MapTests
 			Assert.Contains("ui_station/btn_start_half sprite: [button]", smallScreen);
 			Assert.Contains("ui_station/btn_start_linear sprite: [button]", smallScreen);
 
-			// The 90 % start costs 100 gold, more than the 70 left.
+			// The 90 % start costs 100 gold, more than the 60 left.
 			small.Type("tap ui_station/btn_start_linear\nwait 1");
 			Assert.Contains("ui_msg_box/lbl_desc \"Not enough gold.\"", small.Screen());
 			small.Type("tap ui_msg_box/btn_verify\ntap ui_station/btn_start_half\nwait 1");
@@ -197,7 +151,36 @@ public class MapTests
 			small.Type("tap ui_msg_box/btn_ok\nwait 6");
 			smallScreen = small.Screen();
 			Assert.Contains("ui_game_main/top/btn_station", smallScreen);
-			Assert.Equal(Num(half.Groups[1].Value), Weight(smallScreen));
+			Assert.Equal(Live.Num(half.Groups[1].Value), Live.Weight(smallScreen));
+		}
+	}
+	[Fact]
+	public void RevivesOnTheSpotWhenEatenInABattle()
+	{
+		using (GameServer server = new GameServer())
+		using (Live host = new Live(server, "host1"))
+		using (Live raider = new Live(server, "raid1"))
+		{
+			host.Type(GameRun.CreateAccount("Host") + "tap ui_station/btn_start_default\nwait 6");
+			raider.Type(GameRun.CreateAccount("Raider").Replace("item_1", "item_2") + "tap ui_station/btn_start_default\nwait 6");
+			string hostScreen = null, raiderScreen = null;
+			for (int i = 0; i < 100 && (hostScreen == null || raiderScreen == null); i++)
+			{
+				hostScreen = hostScreen ?? Hunt(host, "fish_201", 20f);
+				raiderScreen = raiderScreen ?? Hunt(raider, "fish_301", 12f);
+			}
+			Assert.NotNull(hostScreen);
+			Assert.NotNull(raiderScreen);
+
+			// The lighter raider invades the host, first in the map's weight ranking, and goes for it in the battle.
+			raider.Type("tap ui_game_main/top/btn_station\nwait 3\ntap ui_game_main/top/btn_rank_weight\nwait 2\ntap ui_weight_rank/list/grid/item0\nwait 8");
+			raiderScreen = Attack(raider, "fish_301", "fish_201", x => Live.Weight(x) == 10f);
+			// G07: eaten in a battle, the raider comes back on the spot at its fish's weight instead of dying.
+			Assert.Equal(10f, Live.Weight(raiderScreen));
+			Assert.Contains("ui_game_main/top/lbl_timer", raiderScreen);
+			Assert.Contains("fish_301(Clone) at", raiderScreen);
+			Assert.DoesNotContain("ui_reward_dead/", raiderScreen);
+			Assert.True(Live.Weight(host.Screen()) > Live.Weight(hostScreen));
 		}
 	}
 }

@@ -14,45 +14,6 @@ public class RecordsTests
 
 	static string[] Screens(string output) => output.Split("--- screen")[1..];
 
-	// A start fed step by step, each screen read before going on, to aim at fish where they swim.
-	sealed class Live : IDisposable
-	{
-		readonly Process process;
-
-		public Live(GameServer server, string device)
-		{
-			process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Start.dll")}\" --server 127.0.0.1:{server.port} --data \"{GameRun.NewDataFolder()}\" --device {device}") {
-				WorkingDirectory = GameRun.root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
-			process.BeginErrorReadLine();
-		}
-
-		// What the screen shows once the lines have run.
-		public string Screen(string lines = "")
-		{
-			process.StandardInput.Write(lines + "screen\n");
-			process.StandardInput.Flush();
-			string line, shown = "";
-			while ((line = process.StandardOutput.ReadLine()) != null && line != "--- screen") { }
-			while ((line = process.StandardOutput.ReadLine()) != null && line != "---")
-				shown += line + "\n";
-			return shown;
-		}
-
-		public void Dispose()
-		{
-			try { process.Kill(true); } catch (InvalidOperationException) { }
-			process.Dispose();
-		}
-	}
-
-	static float[] At(string screen, string pawn)
-	{
-		Match m = Regex.Match(screen, "^" + pawn + @"\(Clone\) at \((\S+), (\S+)\)", RegexOptions.Multiline);
-		return m.Success ? new[] { float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) } : null;
-	}
-
-	static float Weight(string screen) => float.Parse(Regex.Match(screen, "lbl_weight \"([\\d.]+)\"").Groups[1].Value, CultureInfo.InvariantCulture);
-
 	// A finger where the fish at `to` swims, seen from the player's fish `me` in the screen's middle (45 pixels a unit below 100 kg).
 	static string Toward(float[] me, float[] to) =>
 		string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}\nwait 0.1\nrelease\nwait 1\n", 640 + (to[0] - me[0]) * 45, 360 + (to[1] - me[1]) * 45);
@@ -145,9 +106,9 @@ public class RecordsTests
 	{
 		for (int i = 0; i < 60 && !done(screen); i++)
 		{
-			float[] me = At(screen, "fish_201");
+			float[] me = Live.At(screen, "fish_201");
 			screen = game.Screen(Toward(me, new[] { "npc_1001", "npc_1002" }.SelectMany(n => Regex.Matches(screen, "^" + n + @"\(Clone\) at .*$", RegexOptions.Multiline))
-				.Select(m => At(m.Value, m.Value.Substring(0, 8))).OrderBy(p => Math.Abs(p[0] - me[0]) + Math.Abs(p[1] - me[1])).First()));
+				.Select(m => Live.At(m.Value, m.Value.Substring(0, 8))).OrderBy(p => Math.Abs(p[0] - me[0]) + Math.Abs(p[1] - me[1])).First()));
 		}
 		return screen;
 	}
@@ -160,12 +121,12 @@ public class RecordsTests
 		{
 			// The eater closes the help (which stops the automatic hunt) and grows on the nearest small fish.
 			string e = eater.Screen(CreateAccount("Eve", 1) + "tap ui_help/btn_right\ntap ui_help/btn_right\ntap ui_help/btn_right\ntap ui_station/btn_start_default\nwait 8\n");
-			e = Hunt(eater, e, x => Weight(x) > 10);
+			e = Hunt(eater, e, x => Live.Weight(x) > 10);
 			// The victim, its help still open, waits at the map's entry until the bigger fish comes for it.
 			string v = victim.Screen(CreateAccount("Val", 0) + "tap ui_station/btn_start_default\nwait 8\n");
 			for (int i = 0; i < 15 && !v.Contains("ui_reward_dead/"); i++)
 			{
-				e = eater.Screen(Toward(At(e, "fish_201"), At(v, "fish_101")));
+				e = eater.Screen(Toward(Live.At(e, "fish_201"), Live.At(v, "fish_101")));
 				v = victim.Screen();
 			}
 			// The eater is paid the eaten fish's price.

@@ -1,0 +1,249 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+// Issue 9: in the map beside other players and the server's fish: skills, buffs, items, passives, stat points, league change, PvP, the HUD's rank and notices.
+public class BattleTests
+{
+	const string hud = "ui_game_main/", skills = hud + "bottom/right/";
+
+	// A start typed to line by line, to touch fish where they swim.
+	sealed class Live : IDisposable
+	{
+		readonly Process process;
+
+		public Live(GameServer server, string device)
+		{
+			string data = GameRun.NewDataFolder(), start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
+			process = Process.Start(new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
+				WorkingDirectory = GameRun.root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+			process.ErrorDataReceived += (s, e) => { lock (process) File.AppendAllText(Path.Combine(data, "start.log"), e.Data + "\n"); };
+			process.BeginErrorReadLine();
+			Task.Delay(TimeSpan.FromMinutes(5)).ContinueWith(t => { try { process.Kill(true); } catch (InvalidOperationException) { } });
+		}
+
+		public void Type(string lines)
+		{
+			process.StandardInput.Write(lines.Replace("\r", string.Empty).TrimEnd() + "\n");
+			process.StandardInput.Flush();
+		}
+
+		// What `screen` prints once the lines typed before it have run.
+		public string Screen()
+		{
+			Type("screen");
+			StringBuilder shown = new StringBuilder();
+			string line;
+			while ((line = process.StandardOutput.ReadLine()) != null && line != "--- screen") { }
+			while ((line = process.StandardOutput.ReadLine()) != null && line != "---")
+				shown.AppendLine(line);
+			return shown.ToString();
+		}
+
+		public void Dispose()
+		{
+			try { Type("quit"); } catch (IOException) { }
+			if (!process.WaitForExit(10000))
+				process.Kill(true);
+			process.Dispose();
+		}
+	}
+
+	static float[] At(string screen, string pawn)
+	{
+		Match m = Regex.Match(screen, "^" + pawn + @"\(Clone\) at \((-?[\d.]+), (-?[\d.]+)\)", RegexOptions.Multiline);
+		return m.Success ? new[] { Num(m.Groups[1].Value), Num(m.Groups[2].Value) } : null;
+	}
+
+	static float Num(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
+
+	static float Distance(float[] a, float[] b) { return (float)Math.Sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[1] - b[1]) * (a[1] - b[1])); }
+
+	static int Count(string screen, string pattern) { return Regex.Matches(screen, pattern, RegexOptions.Multiline).Count; }
+
+	// Touches the nearest fish named like `prey` where `game` shows it, seen from its player `me` in the screen's centre
+	// (the growth table's camera shows 16 units on the screen's 720 pixels below 100 kg, 18 up to 500 kg);
+	// on top of it already (a bite only comes on touching), it swims off instead, to come at it again.
+	static string Chase(Live game, string me, string prey, float pixelsPerUnit = 45f)
+	{
+		string screen = game.Screen();
+		float[] from = At(screen, me), to = from == null ? null : Regex.Matches(screen, "^" + prey + @"\(Clone\) at .*$", RegexOptions.Multiline)
+			.Select(m => At(m.Value, prey)).OrderBy(p => Distance(p, from)).FirstOrDefault();
+		if (to != null)
+			game.Type(Distance(to, from) < 1.5f ? "touch 640 600\nwait 0.7\nrelease" : string.Format(CultureInfo.InvariantCulture,
+				"touch {0:0} {1:0}\nwait 0.1\nrelease", 640f + (to[0] - from[0]) * pixelsPerUnit, 360f + (to[1] - from[1]) * pixelsPerUnit));
+		return screen;
+	}
+
+	static string Weight(string screen) { return Regex.Match(screen, "lbl_weight \"([\\d.]+)\"").Groups[1].Value; }
+
+	static void Enter(Live game, string nick, int fish, string station = "")
+	{
+		game.Type(GameRun.CreateAccount(nick).Replace("item_1", "item_" + fish) + "tap ui_help/btn_right\ntap ui_help/btn_right\ntap ui_help/btn_right\n" + station);
+	}
+
+	[Fact]
+	public void PlaysBesideAnotherPlayerAndMovesUpALeague()
+	{
+		using (GameServer server = new GameServer())
+		using (Live alpha = new Live(server, "bat1"))
+		using (Live bravo = new Live(server, "bat2"))
+		{
+			// J38: the portal skill, the only one in a peaceful sea, cools down for 10 s (and keeps the fish from hunting by itself,
+			// the portal having no way there).
+			string portal = "wait 4\ntap " + skills + "btn_portal\nwait 1\ntap " + skills + "btn_portal\nwait 3";
+			Enter(alpha, "Alpha", 0, "tap ui_station/spr_back_item/btn_1\ntap ui_station/btn_start_default\n" + portal);
+			Enter(bravo, "Bravo", 2, "tap ui_station/btn_start_default\n" + portal);
+			string b = bravo.Screen(), a = alpha.Screen();
+			Assert.Contains(skills + "btn_portal/spr_cooltime", a);
+			// G10: an item reserved at the station (J09) is paid at the map's entry, shown in the HUD and takes effect:
+			// G09 the ultrasonic buff's arrows point at the fish around.
+			Assert.Contains(hud + "top/equip_items/grid/spr_item_orig(Clone) sprite:icon_item_ultrasonic", a);
+			Assert.Contains(hud + "top/gold/lbl_gold \"60\"", a);
+			Assert.Contains(hud + "sonar1 sprite:", a);
+			Assert.DoesNotContain(hud + "sonar1", b);
+			// G15: each sees the other's fish, and its moves.
+			float[] seen = At(b, "fish_101");
+			Assert.NotNull(seen);
+			Assert.NotNull(At(a, "fish_301"));
+			alpha.Type("touch 1000 360\nwait 1\nrelease\ntap " + hud + "bottom/left/btn_menu\nwait 1\ntap " + hud + "bottom/left/btn_settings\nwait 6");
+			Assert.DoesNotContain(skills + "btn_portal/spr_cooltime", alpha.Screen());
+			Assert.True(At(bravo.Screen(), "fish_101")[0] > seen[0] + 2f);
+
+			// G12, J39: weight gained in the sea earns a stat point, told by the HUD's notice; J34 the HUD's rank follows the week's weight.
+			server.Command("grow Bravo 195");
+			bravo.Type("wait 2");
+			b = bravo.Screen();
+			Assert.Contains(hud + "top/lbl_notice \"You got a stat point! Spend it in Stats.\"", b);
+			Assert.Contains(hud + "bottom/left/btn_stat/Sprite", b);
+			Assert.Contains(hud + "top/rank/lbl_rank \"Rank 1\"", b);
+			Assert.Contains(hud + "top/rank/lbl_rank \"Rank 2\"", alpha.Screen());
+			// The point is spent in the sea.
+			bravo.Type("tap " + hud + "bottom/left/btn_stat\nwait 0.5\ntap ui_stat/status/speed/btn_add\nwait 1");
+			b = bravo.Screen();
+			Assert.Contains("ui_stat/status/speed/lbl_point \"1\"", b);
+			Assert.Contains("ui_stat/status_top/lbl_left_point \"Points left: 0\"", b);
+
+			// J34: the HUD's button lists the fish in the seas by weight; a second look within 3 s shows the same list.
+			bravo.Type("tap ui_stat/btn_ok\ntap " + hud + "top/btn_rank_weight\nwait 1");
+			b = bravo.Screen();
+			Assert.Contains("ui_weight_rank/list/grid/item0/back/lbl_nickname \"Bravo\"", b);
+			Assert.Contains("ui_weight_rank/list/grid/item1/back/lbl_nickname \"Alpha\"", b);
+			bravo.Type("tap ui_weight_rank/background_close\nwait 0.5\ntap " + hud + "top/btn_rank_weight\nwait 0.5");
+			Assert.Contains("ui_weight_rank/list/grid/item1/back/lbl_nickname \"Alpha\"", bravo.Screen());
+			bravo.Type("tap ui_weight_rank/background_close");
+
+			// G15: the bigger one eats the other, which leaves its sea for its results.
+			for (int i = 0; i < 15 && At(b = Chase(bravo, "fish_301", "fish_101", 40f), "fish_101") != null; i++)
+				bravo.Type("wait 1.5");
+			Assert.Null(At(b, "fish_101"));
+			alpha.Type("wait 2");
+			Assert.Contains("ui_reward_dead/lbl_desc \"Alpha, you were eaten!\"", alpha.Screen());
+
+			// G13: the league's last growth step reached, the fish moves up to the next league's sea.
+			server.Command("grow Bravo 1800");
+			bravo.Type("wait 1");
+			Assert.Contains("ui_block", bravo.Screen());
+			bravo.Type("wait 8");
+			b = bravo.Screen();
+			Assert.Contains(hud + "top/lbl_league \"Open Ocean\"", b);
+			Assert.Contains(hud + "bottom/desc/spr_bottom/spr_unit sprite:Img_ton", b);
+			Assert.DoesNotContain("ui_block", b);
+		}
+	}
+
+	[Fact]
+	public void InvadesIntoABattleOfSkillsShieldsAndTheServersFish()
+	{
+		using (GameServer server = new GameServer())
+		using (Live alpha = new Live(server, "pvp1"))
+		using (Live bravo = new Live(server, "pvp2"))
+		{
+			// G11: the target, grown in its sea, buys the passive that shortens the shield's cooldown by 2 s, then looks at its settings.
+			Enter(alpha, "Alpha", 0, "tap ui_station/btn_start_default\nwait 8");
+			alpha.Screen();
+			server.Command("grow Alpha 195");
+			alpha.Type("wait 2\ntap " + hud + "bottom/left/btn_stat\nwait 0.5\ntap ui_stat/passive_list/scrollview/grid/passive_2\nwait 0.2\n" +
+				"tap ui_stat/passive_list/btn_passive_up\nwait 0.5\ntap ui_stat/btn_ok\ntap " + hud + "bottom/left/btn_menu\nwait 1\ntap " + hud + "bottom/left/btn_settings\nwait 0.5");
+			Assert.Contains("ui_settings/", alpha.Screen());
+
+			// G14: invaded from the HUD's ranking, the battle begins for both: the timer runs, the target's popup goes,
+			// J38 the battle's skills show, G15 the server's fish swim in both seas alike.
+			Enter(bravo, "Bravo", 2, "tap " + hud + "top/btn_rank_weight\nwait 1\ntap ui_weight_rank/list/grid/item0\nwait 7");
+			string b = bravo.Screen(), a = alpha.Screen();
+			foreach (string s in new[] { a, b })
+			{
+				Assert.Matches(hud + "top/lbl_timer \"00:[45]\\d\"", s);
+				Assert.Contains(hud + "overlay", s);
+				foreach (string skill in new[] { "btn_sonar", "btn_exit", "btn_shield", "btn_skill1" })
+					Assert.Contains(skills + skill + " sprite:", s);
+				Assert.DoesNotContain(skills + "btn_portal", s);
+			}
+			Assert.DoesNotContain("ui_settings/", a);
+			int fish = Count(b, "^npc_");
+			Assert.InRange(fish, 10, 30);
+			Assert.InRange(Count(a, "^npc_"), fish - 3, fish + 3);
+			bravo.Type("wait 3");
+			Assert.NotEqual(Regex.Matches(b, "^npc_.*$", RegexOptions.Multiline).Select(m => m.Value), Regex.Matches(bravo.Screen(), "^npc_.*$", RegexOptions.Multiline).Select(m => m.Value));
+
+			// J38: each skill starts its cooldown; the shield costs 20 gold. G09: Bravo's shield keeps it from being eaten for its 5 s.
+			string grown = Weight(alpha.Screen());
+			Stopwatch shields = Stopwatch.StartNew();
+			bravo.Type("tap " + skills + "btn_shield\ntap " + skills + "btn_exit\ntap " + skills + "btn_skill1");
+			alpha.Type("tap " + skills + "btn_shield\ntap " + skills + "btn_skill1");
+			float nearest = float.MaxValue;
+			while (shields.ElapsedMilliseconds < 4200)
+			{
+				a = Chase(alpha, "fish_101", "fish_301", 40f);
+				nearest = Math.Min(nearest, Distance(At(a, "fish_101"), At(a, "fish_301")));
+				alpha.Type("wait 0.5");
+			}
+			a = alpha.Screen();
+			Assert.Equal(grown, Weight(a));
+			Assert.InRange(nearest, 0f, 2.5f);
+			b = bravo.Screen();
+			foreach (string skill in new[] { "btn_shield", "btn_exit", "btn_skill1" })
+				Assert.Contains(skills + skill + "/spr_cooltime", b);
+			Assert.Contains(hud + "top/gold/lbl_gold \"30\"", b);
+			Assert.Contains(skills + "btn_skill1/spr_cooltime", a);
+
+			// G11: 24 s on, Alpha's shield is ready again, Bravo's not.
+			Thread.Sleep(Math.Max(0, 24000 - (int)shields.ElapsedMilliseconds));
+			Assert.DoesNotContain(skills + "btn_shield/spr_cooltime", alpha.Screen());
+			Assert.Contains(skills + "btn_shield/spr_cooltime", bravo.Screen());
+
+			// J38: the sonar, free at the start, costs 10 gold once cooled down.
+			bravo.Type("tap " + skills + "btn_sonar\nwait 1.5");
+			b = bravo.Screen();
+			Assert.Contains(hud + "top/gold/lbl_gold \"20\"", b);
+			Assert.Contains(skills + "btn_sonar/spr_cooltime", b);
+
+			// The shield long gone, Alpha eats Bravo, who comes back lighter in the battle; G15 then eats a fish of the server's.
+			for (int i = 0; i < 12 && Weight(a = Chase(alpha, "fish_101", "fish_301", 40f)) == grown; i++)
+				alpha.Type("wait 1");
+			Assert.NotEqual(grown, Weight(a));
+			string before = Weight(a = alpha.Screen());
+			for (int i = 0; i < 12 && Weight(a = Chase(alpha, "fish_101", @"npc_\d+", 40f)) == before; i++)
+				alpha.Type("wait 1");
+			Assert.NotEqual(before, Weight(a));
+
+			// G14: at the end of time the one with more kills wins: the victory holds the screen a moment; the other just loses.
+			do
+				a = alpha.Screen();
+			while (a.Contains(hud + "top/lbl_timer"));
+			Assert.Contains("ui_block", a);
+			Thread.Sleep(1000);
+			b = bravo.Screen();
+			Assert.DoesNotContain(hud + "top/lbl_timer", b);
+			Assert.DoesNotContain("ui_block", b);
+			Assert.Contains(skills + "btn_portal", b);
+		}
+	}
+}
