@@ -121,8 +121,8 @@ function joinRoom(a) {
 	rooms.get(key).add(a);
 	const b = a.battle, g = npcsOf(a);
 	if (g) for (const n of g.npcs.values()) send(a, 'join', npcJoin(n));
-	else if (b && b.a === a) b.npcs = npcGroup(a.map, () => [b.a, b.d].filter(x => x.battle === b && x.room));
 	else if (mapType(a.map) === 2) roomNpcs.set(key, npcGroup(a.map, () => [...(rooms.get(key) || [])]));
+	else if (b && b.a === a) b.npcs = npcGroup(a.map, () => [b.a, b.d].filter(x => x.battle === b && x.room));
 	if (b && b.a === a) send(b.d, 'begin_battle', [b.type, b.end]);
 }
 function leaveRoom(a, reason, silent) {
@@ -162,7 +162,7 @@ const along = (p, q, len) => { const d = dist(p, q), k = d ? Math.min(1, len / d
 const angleTo = (p, q) => Math.atan2(p[0] - q[0], q[1] - p[1]) * 180 / Math.PI; // 0 faces up, as the client turns fish
 const npcAt = n => along(n.from, n.to, n.speed * (now() - n.t0) / 1000);
 const userAt = a => { const [p, , v, , , d, , st, t] = a.move; return st ? along(p, d, v * (now() - t) / 1000) : p; };
-const npcsOf = a => a.battle ? a.battle.npcs : roomNpcs.get(a.room);
+const npcsOf = a => roomNpcs.get(a.room) || a.battle && a.battle.npcs;
 const npcJoin = n => [1, 1, [n.sid, n.idx, npcAt(n), +n.c.scale || 1, angleTo(n.from, n.to)]];
 const toGroup = (g, ev, arr) => { for (const x of g.who()) send(x, ev, arr); };
 function npcGroup(map, who) {
@@ -202,7 +202,7 @@ function tickNpcs(g) {
 	for (const n of g.npcs.values()) {
 		const at = npcAt(n), prey = +n.c.alertreaction === 3 && who.filter(x => x.weight < n.weight && !x.protect && !shielded(x))
 			.map(x => [x, userAt(x)]).filter(([x, p]) => dist(at, p) <= +n.c.alertrange).sort((x, y) => dist(at, x[1]) - dist(at, y[1]))[0];
-		if (prey && dist(at, prey[1]) < 1) npcBite(g, n, prey[0]);
+		if (prey && dist(at, prey[1]) < 1) npcBite(n, prey[0]);
 		else if (prey) { if (n.target !== prey[0].sid) swim(g, n, prey[1], n.target = prey[0].sid); else n.to = prey[1]; }
 		else if (t >= n.next) {
 			n.next = t + +n.c.patrolinterval * 1000;
@@ -214,7 +214,7 @@ function tickNpcs(g) {
 	}
 }
 // A fish bitten in a battle comes back lighter at once; elsewhere it dies.
-function npcBite(g, n, prey) {
+function npcBite(n, prey) {
 	const pvp = !!prey.battle, take = prey.weight;
 	if (pvp) { prey.weight = defaultWeight(prey); prey.protect = true; }
 	toRoom(prey, 'bump', [1, true, !pvp, n.sid, prey.sid, n.weight, pvp ? prey.weight : 0, take, 0, 0, now()]);

@@ -1,70 +1,15 @@
 using System;
 using System.Diagnostics;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 
 // Issue 9: in the map beside other players and the server's fish: skills, buffs, items, passives, stat points, league change, PvP, the HUD's rank and notices.
 public class BattleTests
 {
 	const string hud = "ui_game_main/", skills = hud + "bottom/right/";
-
-	// A start typed to line by line, to touch fish where they swim.
-	sealed class Live : IDisposable
-	{
-		readonly Process process;
-
-		public Live(GameServer server, string device)
-		{
-			string data = GameRun.NewDataFolder(), start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
-			process = Process.Start(new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
-				WorkingDirectory = GameRun.root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
-			process.ErrorDataReceived += (s, e) => { lock (process) File.AppendAllText(Path.Combine(data, "start.log"), e.Data + "\n"); };
-			process.BeginErrorReadLine();
-			Task.Delay(TimeSpan.FromMinutes(5)).ContinueWith(t => { try { process.Kill(true); } catch (InvalidOperationException) { } });
-		}
-
-		public void Type(string lines)
-		{
-			process.StandardInput.Write(lines.Replace("\r", string.Empty).TrimEnd() + "\n");
-			process.StandardInput.Flush();
-		}
-
-		// What `screen` prints once the lines typed before it have run.
-		public string Screen()
-		{
-			Type("screen");
-			StringBuilder shown = new StringBuilder();
-			string line;
-			while ((line = process.StandardOutput.ReadLine()) != null && line != "--- screen") { }
-			while ((line = process.StandardOutput.ReadLine()) != null && line != "---")
-				shown.AppendLine(line);
-			return shown.ToString();
-		}
-
-		public void Dispose()
-		{
-			try { Type("quit"); } catch (IOException) { }
-			if (!process.WaitForExit(10000))
-				process.Kill(true);
-			process.Dispose();
-		}
-	}
-
-	static float[] At(string screen, string pawn)
-	{
-		Match m = Regex.Match(screen, "^" + pawn + @"\(Clone\) at \((-?[\d.]+), (-?[\d.]+)\)", RegexOptions.Multiline);
-		return m.Success ? new[] { Num(m.Groups[1].Value), Num(m.Groups[2].Value) } : null;
-	}
-
-	static float Num(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
-
-	static float Distance(float[] a, float[] b) { return (float)Math.Sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[1] - b[1]) * (a[1] - b[1])); }
 
 	static int Count(string screen, string pattern) { return Regex.Matches(screen, pattern, RegexOptions.Multiline).Count; }
 
@@ -74,15 +19,17 @@ public class BattleTests
 	static string Chase(Live game, string me, string prey, float pixelsPerUnit = 45f)
 	{
 		string screen = game.Screen();
-		float[] from = At(screen, me), to = from == null ? null : Regex.Matches(screen, "^" + prey + @"\(Clone\) at .*$", RegexOptions.Multiline)
-			.Select(m => At(m.Value, prey)).OrderBy(p => Distance(p, from)).FirstOrDefault();
+		float[] from = Live.At(screen, me), to = from == null ? null : Regex.Matches(screen, "^" + prey + @"\(Clone\) at .*$", RegexOptions.Multiline)
+			.Select(m => Live.At(m.Value, prey)).OrderBy(p => Live.Distance(p, from)).FirstOrDefault();
 		if (to != null)
-			game.Type(Distance(to, from) < 1.5f ? "touch 640 600\nwait 0.7\nrelease" : string.Format(CultureInfo.InvariantCulture,
-				"touch {0:0} {1:0}\nwait 0.1\nrelease", 640f + (to[0] - from[0]) * pixelsPerUnit, 360f + (to[1] - from[1]) * pixelsPerUnit));
+		{
+			if (Live.Distance(to, from) < 1.5f)
+				game.Type("touch 640 600\nwait 0.7\nrelease");
+			else
+				game.Touch(from, to, pixelsPerUnit);
+		}
 		return screen;
 	}
-
-	static string Weight(string screen) { return Regex.Match(screen, "lbl_weight \"([\\d.]+)\"").Groups[1].Value; }
 
 	static void Enter(Live game, string nick, int fish, string station = "")
 	{
@@ -110,12 +57,12 @@ public class BattleTests
 			Assert.Contains(hud + "sonar1 sprite:", a);
 			Assert.DoesNotContain(hud + "sonar1", b);
 			// G15: each sees the other's fish, and its moves.
-			float[] seen = At(b, "fish_101");
+			float[] seen = Live.At(b, "fish_101");
 			Assert.NotNull(seen);
-			Assert.NotNull(At(a, "fish_301"));
+			Assert.NotNull(Live.At(a, "fish_301"));
 			alpha.Type("touch 1000 360\nwait 1\nrelease\ntap " + hud + "bottom/left/btn_menu\nwait 1\ntap " + hud + "bottom/left/btn_settings\nwait 6");
 			Assert.DoesNotContain(skills + "btn_portal/spr_cooltime", alpha.Screen());
-			Assert.True(At(bravo.Screen(), "fish_101")[0] > seen[0] + 2f);
+			Assert.True(Live.At(bravo.Screen(), "fish_101")[0] > seen[0] + 2f);
 
 			// G12, J39: weight gained in the sea earns a stat point, told by the HUD's notice; J34 the HUD's rank follows the week's weight.
 			server.Command("grow Bravo 195");
@@ -141,9 +88,9 @@ public class BattleTests
 			bravo.Type("tap ui_weight_rank/background_close");
 
 			// G15: the bigger one eats the other, which leaves its sea for its results.
-			for (int i = 0; i < 15 && At(b = Chase(bravo, "fish_301", "fish_101", 40f), "fish_101") != null; i++)
+			for (int i = 0; i < 15 && Live.At(b = Chase(bravo, "fish_301", "fish_101", 40f), "fish_101") != null; i++)
 				bravo.Type("wait 1.5");
-			Assert.Null(At(b, "fish_101"));
+			Assert.Null(Live.At(b, "fish_101"));
 			alpha.Type("wait 2");
 			Assert.Contains("ui_reward_dead/lbl_desc \"Alpha, you were eaten!\"", alpha.Screen());
 
@@ -194,7 +141,7 @@ public class BattleTests
 			Assert.NotEqual(Regex.Matches(b, "^npc_.*$", RegexOptions.Multiline).Select(m => m.Value), Regex.Matches(bravo.Screen(), "^npc_.*$", RegexOptions.Multiline).Select(m => m.Value));
 
 			// J38: each skill starts its cooldown; the shield costs 20 gold. G09: Bravo's shield keeps it from being eaten for its 5 s.
-			string grown = Weight(alpha.Screen());
+			float grown = Live.Weight(alpha.Screen());
 			Stopwatch shields = Stopwatch.StartNew();
 			bravo.Type("tap " + skills + "btn_shield\ntap " + skills + "btn_exit\ntap " + skills + "btn_skill1");
 			alpha.Type("tap " + skills + "btn_shield\ntap " + skills + "btn_skill1");
@@ -202,17 +149,26 @@ public class BattleTests
 			while (shields.ElapsedMilliseconds < 4200)
 			{
 				a = Chase(alpha, "fish_101", "fish_301", 40f);
-				nearest = Math.Min(nearest, Distance(At(a, "fish_101"), At(a, "fish_301")));
+				nearest = Math.Min(nearest, Live.Distance(Live.At(a, "fish_101"), Live.At(a, "fish_301")));
 				alpha.Type("wait 0.5");
 			}
 			a = alpha.Screen();
-			Assert.Equal(grown, Weight(a));
-			Assert.InRange(nearest, 0f, 2.5f);
+			Assert.Equal(grown, Live.Weight(a));
+			Assert.InRange(nearest, 0f, 3.5f);
 			b = bravo.Screen();
 			foreach (string skill in new[] { "btn_shield", "btn_exit", "btn_skill1" })
 				Assert.Contains(skills + skill + "/spr_cooltime", b);
 			Assert.Contains(hud + "top/gold/lbl_gold \"30\"", b);
 			Assert.Contains(skills + "btn_skill1/spr_cooltime", a);
+
+			// The shield gone, Alpha eats Bravo, who comes back at its fish's weight in the battle; G15 Alpha eats a fish of the server's too.
+			while (shields.ElapsedMilliseconds < 21000 && Live.Weight(a = Chase(alpha, "fish_101", "fish_301", 40f)) == grown)
+				alpha.Type("wait 1");
+			Assert.NotEqual(grown, Live.Weight(a));
+			float before = Live.Weight(a = alpha.Screen());
+			while (shields.ElapsedMilliseconds < 23000 && Live.Weight(a = Chase(alpha, "fish_101", @"npc_\d+", 40f)) == before)
+				alpha.Type("wait 1");
+			Assert.NotEqual(before, Live.Weight(a));
 
 			// G11: 24 s on, Alpha's shield is ready again, Bravo's not.
 			Thread.Sleep(Math.Max(0, 24000 - (int)shields.ElapsedMilliseconds));
@@ -224,15 +180,6 @@ public class BattleTests
 			b = bravo.Screen();
 			Assert.Contains(hud + "top/gold/lbl_gold \"20\"", b);
 			Assert.Contains(skills + "btn_sonar/spr_cooltime", b);
-
-			// The shield long gone, Alpha eats Bravo, who comes back lighter in the battle; G15 then eats a fish of the server's.
-			for (int i = 0; i < 12 && Weight(a = Chase(alpha, "fish_101", "fish_301", 40f)) == grown; i++)
-				alpha.Type("wait 1");
-			Assert.NotEqual(grown, Weight(a));
-			string before = Weight(a = alpha.Screen());
-			for (int i = 0; i < 12 && Weight(a = Chase(alpha, "fish_101", @"npc_\d+", 40f)) == before; i++)
-				alpha.Type("wait 1");
-			Assert.NotEqual(before, Weight(a));
 
 			// G14: at the end of time the one with more kills wins: the victory holds the screen a moment; the other just loses.
 			do

@@ -163,6 +163,16 @@ public sealed class Live : IDisposable
 		return m.Success ? new[] { Num(m.Groups[1].Value), Num(m.Groups[2].Value) } : null;
 	}
 
+	public static float Distance(float[] a, float[] b) { return (float)Math.Sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[1] - b[1]) * (a[1] - b[1])); }
+
+	// A finger on the screen where the fish at `to` swims, seen from the player at `me` in the screen's centre
+	// (below 100 kg the growth table's camera shows 16 units on the screen's 720 pixels).
+	public void Touch(float[] me, float[] to, float pixelsPerUnit = 45f)
+	{
+		Type(string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}\nwait 0.1\nrelease",
+			640f + (to[0] - me[0]) * pixelsPerUnit, 360f + (to[1] - me[1]) * pixelsPerUnit));
+	}
+
 	public static float Num(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
 
 	// The HUD's weight, or -1.

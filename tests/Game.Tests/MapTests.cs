@@ -11,19 +11,8 @@ using Xunit;
 // Issue 8: into the map from the station, steer, chase, eat and grow, be eaten, the results, revival and back to the station.
 public class MapTests
 {
-	// Below 100 kg the growth table's camera shows 16 units on the screen's 720 pixels.
-	const float pixelsPerUnit = 45f;
 	// Prey a 10 kg fish outgrows, with their npc table weights (the third puffs up to twice its 12 kg when alerted).
 	static readonly (string name, float weight)[] npcs = { ("npc_1001", 2f), ("npc_1002", 5f), ("npc_1003", 24f) };
-
-	static float Distance(float[] a, float[] b) { return (float)Math.Sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[1] - b[1]) * (a[1] - b[1])); }
-
-	// A finger on the screen where the fish at `to` swims, seen from the player at `me` in the screen's centre.
-	static void Touch(Live game, float[] me, float[] to)
-	{
-		game.Type(string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}\nwait 0.1\nrelease",
-			640f + (to[0] - me[0]) * pixelsPerUnit, 360f + (to[1] - me[1]) * pixelsPerUnit));
-	}
 
 	// One hunting step: the screen once the fish weighs `goal`, else null after touching the nearest lighter prey
 	// (away from the middle, where the first-login help's buttons take the touch).
@@ -38,9 +27,9 @@ public class MapTests
 			return screen;
 		float[] prey = npcs.Where(n => n.weight < weight)
 			.SelectMany(n => Regex.Matches(screen, "^" + n.name + @"\(Clone\) at .*$", RegexOptions.Multiline).Select(m => Live.At(m.Value, n.name)))
-			.Where(p => Distance(p, me) > 1.5f).OrderBy(p => Distance(p, me)).FirstOrDefault();
+			.Where(p => Live.Distance(p, me) > 1.5f).OrderBy(p => Live.Distance(p, me)).FirstOrDefault();
 		if (prey != null)
-			Touch(game, me, prey);
+			game.Touch(me, prey);
 		game.Type("wait 1");
 		return null;
 	}
@@ -53,7 +42,7 @@ public class MapTests
 		{
 			float[] me = Live.At(screen, fish), it = Live.At(screen, to);
 			if (me != null && it != null)
-				Touch(game, me, it);
+				game.Touch(me, it);
 			game.Type("wait 3");
 			screen = game.Screen();
 		}
@@ -90,7 +79,7 @@ public class MapTests
 			start = Live.At(screen, "fish_201");
 			game.Type("touch 1100 360\nwait 12\nrelease\nwait 1");
 			float[] end = Live.At(game.Screen(), "fish_201");
-			Assert.True(end[0] > start[0] + 11f && Distance(end, new[] { 0f, 0f }) is > 30f and < 41f, $"{start[0]} -> {end[0]}, {end[1]}");
+			Assert.True(end[0] > start[0] + 11f && Live.Distance(end, new[] { 0f, 0f }) is > 30f and < 41f, $"{start[0]} -> {end[0]}, {end[1]}");
 
 			// J37: the station button leaves the map.
 			game.Type("tap ui_game_main/top/btn_station\nwait 2");
