@@ -99,12 +99,18 @@ public static class GameRun
 		return "wait 5\ntap ui_lobby/scrollview/grid/item_1\nwait 1\ntype ui_lobby/createAccount/nickname/input_nickname " + nickname + "\ntap ui_lobby/createAccount/btn_select_pawn\nwait 6\n";
 	}
 
+	// The start as the README runs it, with its standard streams redirected.
+	public static ProcessStartInfo StartInfo(GameServer server, string data, string device)
+	{
+		string start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
+		return new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
+			WorkingDirectory = root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+	}
+
 	// Runs the start with the script's lines on standard input and gives what it printed.
 	public static string Start(GameServer server, string data, string device, string script, int timeoutSeconds = 120, Action<ProcessStartInfo> setup = null)
 	{
-		string start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
-		ProcessStartInfo info = new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
-			WorkingDirectory = root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+		ProcessStartInfo info = StartInfo(server, data, device);
 		setup?.Invoke(info);
 		Process process = Process.Start(info);
 		StreamWriter log = new StreamWriter(Path.Combine(data, "start-" + device + ".log"), true);
@@ -129,9 +135,7 @@ public sealed class Live : IDisposable
 
 	public Live(GameServer server, string device)
 	{
-		string start = Path.Combine(AppContext.BaseDirectory, "Start.dll");
-		process = Process.Start(new ProcessStartInfo("dotnet", $"\"{start}\" --server 127.0.0.1:{server.port} --data \"{data}\" --device {device}") {
-			WorkingDirectory = GameRun.root, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+		process = Process.Start(GameRun.StartInfo(server, data, device));
 		string log = Path.Combine(data, "start-" + device + ".log");
 		process.ErrorDataReceived += (s, e) => { lock (process) File.AppendAllText(log, e.Data + "\n"); };
 		process.BeginErrorReadLine();
