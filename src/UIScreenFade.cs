@@ -44,8 +44,8 @@ public class UIScreenFade : MonoBehaviour
 		}
 		else
 		{
-			// Fade-out starts just above zero rather than at 1. The coroutine sets 1 on its first
-			// frame.
+			// Fade-out starts just above zero, so the picture is still seen; the coroutine darkens
+			// it to 1.
 			uiPanel.alpha = 0.01f;
 		}
 		
@@ -67,7 +67,7 @@ public class UIScreenFade : MonoBehaviour
 		// A duration of zero or less skips the loop and goes straight to the final alpha.
 		while( elapsedTime < duration)
 		{
-			if ( fadeType == FadeType.In)
+			if ( fadeType == FadeType.Out)
 			{
 				uiPanel.alpha = elapsedTime / duration;
 			}
@@ -81,7 +81,7 @@ public class UIScreenFade : MonoBehaviour
 			elapsedTime += Time.deltaTime;
 		}
 
-		if ( fadeType == FadeType.In)
+		if ( fadeType == FadeType.Out)
 		{
 			uiPanel.alpha = 1f;
 		}

@@ -136,8 +136,10 @@ public static class Program
 			GameObject go = Find(words[1]);
 			if (go == null)
 				break;
+			// With the UI camera off no touch reaches the UI; ui_block's full-screen collider takes every touch while it shows.
 			UICamera uiCamera = uiRoot.GetComponentInChildren<UICamera>();
-			if (uiCamera != null && !uiCamera.enabled)
+			UIEntity block = UIManager.Instance.block;
+			if ((uiCamera != null && !uiCamera.enabled) || (block != null && block.IsVisible()))
 			{
 				Console.WriteLine("blocked: " + words[1]);
 				break;
@@ -201,7 +203,9 @@ public static class Program
 
 	static void Print(GameObject go, string path)
 	{
-		if (!go.activeInHierarchy)
+		// What a panel at alpha 0 holds shows nothing.
+		UIPanel panel = go.GetComponent<UIPanel>();
+		if (!go.activeInHierarchy || (panel != null && panel.alpha <= 0f))
 			return;
 		StringBuilder shown = new StringBuilder();
 		foreach (Component component in go.GetComponents<Component>())

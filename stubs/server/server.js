@@ -143,7 +143,8 @@ function startBattle(inv, tgt, type) {
 	inv.battle = tgt.battle = b;
 	return b;
 }
-// At the end of time the one with more kills wins; one who leaves the map loses, and only the other hears of it.
+// At the end of time the one with more kills wins; one who leaves the map loses. Each client drops every server pawn
+// half a second after end_battle, so a second on whoever still shares its sea joins it again.
 function endBattle(b, loser) {
 	clearTimeout(b.timer);
 	endNpcs(b.npcs);
@@ -151,8 +152,15 @@ function endBattle(b, loser) {
 	for (const [x, o] of [[b.a, b.d], [b.d, b.a]]) {
 		if (x.battle !== b) continue;
 		x.battle = null;
-		if (x !== loser) send(x, 'end_battle', [loser ? 1 : k(x) > k(o) ? 1 : k(x) < k(o) ? 2 : 0, x.map]);
+		send(x, 'end_battle', [x === loser ? 2 : loser ? 1 : k(x) > k(o) ? 1 : k(x) < k(o) ? 2 : 0, x.map]);
+		const room = x.room;
+		if (room) setTimeout(() => { if (x.room === room) rejoin(x); }, 1000);
 	}
+}
+function rejoin(a) {
+	for (const b of peers(a)) send(a, 'join', [1, 0, otherInfo(b)]);
+	const g = roomNpcs.get(a.room);
+	if (g) for (const n of g.npcs.values()) send(a, 'join', npcJoin(n));
 }
 
 // ---- server NPCs: the prey the server keeps where clients spawn none (a Free map's room, a PvP battle) ----
@@ -252,7 +260,7 @@ function afterGain(a) {
 		a.league = l;
 		send(a, 'change_league', [l]);
 		const m = leagueMap(l);
-		if (!a.battle && mapType(a.map) === 1 && m !== a.map && row('map', m)) { leaveRoom(a, 11); enterMap(a, m); }
+		if (mapType(a.map) === 1 && m !== a.map && row('map', m)) { quit(a, 11); enterMap(a, m); }
 	}
 	checkAchieves(a);
 }
@@ -270,7 +278,8 @@ function checkRewardByWeight(a) {
 		a.rewardEarnWeightIndex = +r.index;
 		addStat(a, stat);
 		addGold(a, gold);
-		if (type === 3) addMail(a, { type: 2, msgIndex: messageMail(), rewards: [{ rt: 3, rv: v }] }); // an egg hatches when its mail is opened
+		const egg = type === 3 && (rand(buyable().filter(x => !owned(a, x.index))) || rand(buyable())); // the egg's fish, mailed
+		if (egg) addMail(a, { type: 2, msgIndex: messageMail(), rewards: [{ rt: 4, rv: +egg.index }] });
 		send(a, 'reward_by_weight', [1, stat, gold, [], a.rewardEarnWeightIndex]);
 	}
 }
@@ -449,13 +458,18 @@ H.event_code = (s, [code], a) => {
 };
 
 // ---- map play ----
+// As the station's confirm box: the long product times 0.01f in single precision, rounded half to even (Convert.ToInt64).
+function shareOf(w, percent) {
+	const x = Math.fround(Math.fround(w * percent) * Math.fround(0.01)), r = Math.round(x);
+	return x % 1 === 0.5 ? r - r % 2 : r;
+}
 H.revival = (s, [type], a) => {
 	type = type | 0;
 	let gold = 0, w = a.dead ? defaultWeight(a) : a.weight;
 	if (type === 1 || type === 2) {
 		const name = type === 1 ? 'INC_INITIAL_WEIGHT_' : 'INC_LINEAR_WEIGHT_';
 		gold = G(name + 'GOLD');
-		w = Math.round(a.weightWeek * G(name + 'PERCENT') / 100);
+		w = shareOf(a.weightWeek, G(name + 'PERCENT'));
 		if (a.gold < gold || w <= a.weight) return send(a, 'revival', [2900]);
 	}
 	quit(a, 0);
@@ -619,20 +633,19 @@ H.mail_get_item = (s, [key], a) => {
 	const m = a.mails.find(x => x.key === key);
 	if (!m || m.got) return send(a, 'mail_get_item', [2900]);
 	m.got = m.read = true;
-	let gold = m.gold || 0, stat = 0, fish = 0, egg = 0;
+	let gold = m.gold || 0, stat = 0, fish = 0;
 	const items = {}, fishes = m.fish ? [m.fish] : [];
 	for (const r of m.rewards || []) {
 		if (r.rt === 1) stat += r.rv;
 		else if (r.rt === 2) gold += r.rv;
 		else if (r.rt === 4) fishes.push(r.rv);
-		else if (r.rt === 3) { const f = rand(buyable().filter(x => !owned(a, x.index))) || rand(buyable()); if (f) fishes.push(egg = +f.index); }
 		else if (r.rt === 5) items[r.rv] = (items[r.rv] || 0) + (r.rc || 0);
 	}
 	for (const f of fishes) if (giveFish(a, f).fresh && !fish) fish = +f;
 	for (const k in items) a.items[k] = (a.items[k] || 0) + items[k];
 	addGold(a, gold);
 	addStat(a, stat);
-	send(a, 'mail_get_item', [1, key, a.gold, gold, stat, fish, egg, items]);
+	send(a, 'mail_get_item', [1, key, a.gold, gold, stat, fish, 0, items]);
 };
 H.revenge_list = (s, p, a) => send(a, 'revenge_list', [1, a.revenges.filter(r => accounts.has(r.uid)).map(r => {
 	const k = accounts.get(r.uid);
@@ -704,7 +717,9 @@ H.kakao_friend_ranking_list = (s, [ids], a) => {
 H.kakao_boast = (s, [uid], a) => send(a, 'kakao_boast', accounts.has(uid) ? [1, uid, a.gold, 0] : [2900]);
 
 // ---- guild and chat ----
-const GUILD_NAME_TAKEN = 3502, NO_GUILD = 3504, NOT_ALLOWED = 3506;
+// Guild refusals, as the game's text table tells them (NET_FAIL_GUILD_<code>).
+const NO_GUILD = 3500, IN_A_GUILD = 3501, GUILD_FULL = 3502, GUILD_NAME_TAKEN = 3503, NO_GOLD = 3504, NOT_ALLOWED = 3505, NOT_A_MEMBER = 3506;
+const RESERVED_FULL = 3511, NO_RESERVATION = 3512, NO_SUCH_MEMBER = 3515, BAD_GUILD_NAME = 3516, BAD_NOTICE = 3517;
 const member = (g, uid) => g && g.members.find(m => m.uid === uid);
 const nick = uid => (accounts.get(uid) || {}).nickname || '';
 const isOn = uid => accounts.has(uid) && accounts.get(uid).socket ? 1 : 0;
@@ -744,7 +759,7 @@ H.guild_list = (s, p, a) => send(a, 'guild_list', [guildList()]);
 H.create_guild = (s, [name, access], a) => {
 	name = String(name || '');
 	const price = G('GUILD_CREATE_PRICE');
-	const r = a.guild ? 3500 : !guildNameOk(name) ? 3501 : [...guilds.values()].some(g => g.name === name) ? GUILD_NAME_TAKEN : a.gold < price ? 3503 : 1;
+	const r = a.guild ? IN_A_GUILD : !guildNameOk(name) ? BAD_GUILD_NAME : [...guilds.values()].some(g => g.name === name) ? GUILD_NAME_TAKEN : a.gold < price ? NO_GOLD : 1;
 	if (r !== 1) return send(a, 'create_guild', [r]);
 	a.gold -= price;
 	const g = { id: crypto.randomBytes(12).toString('hex'), name, notice: '', access: access | 0, rd: now(), members: [], reserved: [], chat: [] };
@@ -754,7 +769,7 @@ H.create_guild = (s, [name, access], a) => {
 };
 H.join_guild = (s, [gid], a) => {
 	const g = guilds.get(gid);
-	const r = a.guild ? 3500 : !g ? NO_GUILD : g.access !== 0 ? 3511 : g.members.length >= (G('GUILD_MAX_MEMBERS') || Infinity) ? 3505 : 1;
+	const r = a.guild ? IN_A_GUILD : !g ? NO_GUILD : g.access !== 0 ? NOT_ALLOWED : g.members.length >= (G('GUILD_MAX_MEMBERS') || Infinity) ? GUILD_FULL : 1;
 	if (r !== 1) return send(a, 'join_guild', [r]);
 	addMember(g, a, 1);
 	send(a, 'join_guild', [1, guildInfo(a)]);
@@ -763,13 +778,14 @@ H.join_guild = (s, [gid], a) => {
 };
 H.leave_guild = (s, p, a) => {
 	const g = guilds.get(a.guild);
-	if (!g) return send(a, 'leave_guild', [NO_GUILD]);
+	if (!g) return send(a, 'leave_guild', [NOT_A_MEMBER]);
 	removeMember(g, a.uniqueID);
 	send(a, 'leave_guild', [1]);
 };
 H.ban_guild = (s, [uid], a) => {
 	const g = guilds.get(a.guild), me = member(g, a.uniqueID), them = member(g, uid);
-	if (!me || !them || me.auth < 2 || them.auth >= me.auth) return send(a, 'ban_guild', [NOT_ALLOWED]);
+	const r = !me ? NOT_A_MEMBER : !them ? NO_SUCH_MEMBER : me.auth < 2 || them.auth >= me.auth ? NOT_ALLOWED : 0;
+	if (r) return send(a, 'ban_guild', [r]);
 	const banned = accounts.get(uid);
 	removeMember(g, uid);
 	send(a, 'ban_guild', [1, uid]);
@@ -777,7 +793,7 @@ H.ban_guild = (s, [uid], a) => {
 };
 H.add_reserved_guild = (s, [gid], a) => {
 	const g = guilds.get(gid);
-	const r = a.guild ? 3500 : !g ? NO_GUILD : g.reserved.length >= (G('GUILD_MAX_RESERVED_MEMBERS') || Infinity) ? 3512 : 1;
+	const r = a.guild ? IN_A_GUILD : !g ? NO_GUILD : g.reserved.length >= (G('GUILD_MAX_RESERVED_MEMBERS') || Infinity) ? RESERVED_FULL : 1;
 	if (r !== 1) return send(a, 'add_reserved_guild', [r]);
 	dropReserve(a);
 	a.rgid = g.id;
@@ -793,8 +809,9 @@ H.remove_reserved_guild = (s, p, a) => {
 };
 H.process_reserved_guild = (s, [uid, agree], a) => {
 	const g = guilds.get(a.guild), me = member(g, a.uniqueID), x = accounts.get(uid);
-	if (!me || me.auth < 2 || !g.reserved.includes(uid)) return send(a, 'process_reserved_guild', [NOT_ALLOWED]);
-	if (agree && g.members.length >= (G('GUILD_MAX_MEMBERS') || Infinity)) return send(a, 'process_reserved_guild', [3505]);
+	const r = !me ? NOT_A_MEMBER : me.auth < 2 ? NOT_ALLOWED : !g.reserved.includes(uid) ? NO_RESERVATION
+		: agree && g.members.length >= (G('GUILD_MAX_MEMBERS') || Infinity) ? GUILD_FULL : 0;
+	if (r) return send(a, 'process_reserved_guild', [r]);
 	if (agree && !x.guild) addMember(g, x, 1); else dropReserve(x);
 	send(a, 'process_reserved_guild', [1]);
 	send(x, 'guild_info', [guildInfo(x)]);
@@ -803,7 +820,8 @@ H.process_reserved_guild = (s, [uid, agree], a) => {
 H.change_guild_auth = (s, [uid, auth], a) => {
 	const g = guilds.get(a.guild), me = member(g, a.uniqueID), them = member(g, uid);
 	auth = auth | 0;
-	if (!me || !them || me.auth !== 3 || them === me || auth < 1 || auth > 3) return send(a, 'change_guild_auth', [NOT_ALLOWED]);
+	const r = !me ? NOT_A_MEMBER : !them ? NO_SUCH_MEMBER : me.auth !== 3 || them === me || auth < 1 || auth > 3 ? NOT_ALLOWED : 0;
+	if (r) return send(a, 'change_guild_auth', [r]);
 	them.auth = auth;
 	if (auth === 3) me.auth = 2;
 	send(a, 'change_guild_auth', [1]);
@@ -812,7 +830,7 @@ H.change_guild_auth = (s, [uid, auth], a) => {
 // Guild edits by a member of at least minAuth: check returns an error code or nothing, reply gives the values after R.
 function guildEdit(a, ev, minAuth, price, check, reply) {
 	const g = guilds.get(a.guild), me = member(g, a.uniqueID);
-	const r = !me || me.auth < minAuth ? NOT_ALLOWED : a.gold < price ? 3503 : check(g);
+	const r = !me ? NOT_A_MEMBER : me.auth < minAuth ? NOT_ALLOWED : a.gold < price ? NO_GOLD : check(g);
 	if (r) return send(a, ev, [r]);
 	a.gold -= price;
 	send(a, ev, [1, ...reply(g)]);
@@ -822,12 +840,12 @@ H.adv_guild = (s, p, a) => guildEdit(a, 'adv_guild', 2, G('GUILD_ADVERTISE_PRICE
 H.change_guild_name = (s, [name], a) => {
 	name = String(name || '');
 	guildEdit(a, 'change_guild_name', 3, G('GUILD_CHANGENAME_PRICE'),
-		g => !guildNameOk(name) ? 3501 : [...guilds.values()].some(x => x !== g && x.name === name) ? GUILD_NAME_TAKEN : 0,
+		g => !guildNameOk(name) ? BAD_GUILD_NAME : [...guilds.values()].some(x => x !== g && x.name === name) ? GUILD_NAME_TAKEN : 0,
 		g => [g.name = name, a.gold]);
 };
 H.change_guild_notice = (s, [text], a) => {
 	text = String(text || '');
-	guildEdit(a, 'change_guild_notice', 2, 0, () => G('GUILD_NOTICE_MAX') && text.length > G('GUILD_NOTICE_MAX') ? 3513 : 0, g => [g.notice = text]);
+	guildEdit(a, 'change_guild_notice', 2, 0, () => G('GUILD_NOTICE_MAX') && text.length > G('GUILD_NOTICE_MAX') ? BAD_NOTICE : 0, g => [g.notice = text]);
 };
 H.change_guild_access = (s, [access], a) => guildEdit(a, 'change_guild_access', 2, 0, () => 0, g => [g.access = access | 0]);
 H.chat = (s, [type, text], a) => {

@@ -29,8 +29,10 @@ public class AccountTests
 			Assert.Contains("ui_station/lbl_fish_name \"Mackerel\"", screen);
 			Assert.DoesNotContain(lobby + "createAccount", screen);
 
+			// J114: the login's fade to the station ends on the picture.
 			screen = GameRun.Start(server, data, "acc1", "wait 6\nscreen\n");
 			Assert.Contains("ui_game_main/bottom/desc/lbl_nick_level \"Nemo Lv.1\"", screen);
+			Assert.DoesNotContain("ui_screen_fade/", screen);
 			Assert.DoesNotContain(lobby + "createAccount", screen);
 		}
 	}

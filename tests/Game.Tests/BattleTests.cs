@@ -191,6 +191,14 @@ public class BattleTests
 			Assert.DoesNotContain(hud + "top/lbl_timer", b);
 			Assert.DoesNotContain("ui_block", b);
 			Assert.Contains(skills + "btn_portal", b);
+
+			// G14, G15: after the battle, each sees the other's fish in its sea again, and its moves.
+			Assert.NotNull(Live.At(bravo.Until(x => Live.At(x, "fish_101") != null), "fish_101"));
+			float[] was = Live.At(alpha.Until(x => Live.At(x, "fish_301") != null), "fish_301");
+			Assert.NotNull(was);
+			bravo.Type("touch 1000 360\nwait 1.5\nrelease");
+			a = alpha.Until(x => Live.At(x, "fish_301") is float[] at && Live.Distance(at, was) > 2f);
+			Assert.True(Live.Distance(Live.At(a, "fish_301"), was) > 2f, a);
 		}
 	}
 }

@@ -142,8 +142,13 @@ public sealed class Live : IDisposable
 		Task.Delay(TimeSpan.FromMinutes(5)).ContinueWith(t => { try { process.Kill(true); } catch (InvalidOperationException) { } });
 	}
 
+	// A new device opens on the lobby's account creation: the first lines wait for it, as a busy machine starts slowly.
+	bool opened;
+
 	public void Type(string lines)
 	{
+		if (!opened && (opened = true))
+			Until(x => x.Contains("ui_lobby/createAccount/btn_select_pawn"), "", 60);
 		process.StandardInput.Write(lines.Replace("\r", string.Empty).TrimEnd() + "\n");
 		process.StandardInput.Flush();
 	}
@@ -158,6 +163,15 @@ public sealed class Live : IDisposable
 		while ((line = process.StandardOutput.ReadLine()) != null && line != "---")
 			shown.AppendLine(line);
 		return shown.ToString();
+	}
+
+	// The screen once `done` holds of it (read each half second after the lines), or the last one read after `seconds`.
+	public string Until(Func<string, bool> done, string lines = "", int seconds = 15)
+	{
+		string screen = Screen(lines);
+		for (int i = 0; i < seconds * 2 && !done(screen); i++)
+			screen = Screen("wait 0.5\n");
+		return screen;
 	}
 
 	// Where `screen` shows the pawn, or null.

@@ -63,17 +63,24 @@ public class GuildTests
 	}
 
 	[Fact]
-	public async Task AskToJoinIsAcceptedThenTheMemberIsManaged()
+	public void AskToJoinIsAcceptedThenTheMemberIsManaged()
 	{
 		using (GameServer server = new GameServer())
 		{
 			string boss = GameRun.NewDataFolder(), fin = GameRun.NewDataFolder();
-			Task<string> made = Task.Run(() => GameRun.Start(server, fin, "gf1", GameRun.CreateAccount("Fin")));
-			GameRun.Start(server, boss, "gb1", GameRun.CreateAccount("Boss") + openGuild + Create("Whales", true));
-			await made;
+			// J95, J98: Fin's guild "Orcas" stands; its name is refused to Boss on creating and on renaming, each with its own message.
+			GameRun.Start(server, fin, "gf1", GameRun.CreateAccount("Fin") + openGuild + Create("Orcas"));
+			string[] s = Screens(GameRun.Start(server, boss, "gb1", GameRun.CreateAccount("Boss") + openGuild + Create("Orcas") + "screen\ntap ui_msg_box/btn_verify\n"
+				+ "tap " + g + "dlg_create_guild/btn_close\n" + Create("Whales", true) + "tap " + g + "btn_tab_member\nwait 1\ntap " + member + "btn_change_name\n"
+				+ "type " + g + "dlg_change_name/input_name Orcas\ntap " + g + "dlg_change_name/btn_change_name\nwait 2\nscreen\n"));
+			Assert.Contains("ui_msg_box/lbl_desc \"That guild name is already taken.\"", s[0]);
+			Assert.Contains(member + "lbl_guild_name \"Whales\"", s[1]);
+			Assert.Contains("ui_msg_box/lbl_desc \"That guild name is already taken.\"", s[1]);
 			string row = list + "guilds/grid/item0/";
 
-			string[] s = Screens(GameRun.Start(server, fin, "gf1", login + "screen\ntap " + row + "btn_reserve\n" + ok + "screen\n"
+			// Fin leaves its guild (the last member, which ends it) for Boss's.
+			s = Screens(GameRun.Start(server, fin, "gf1", login + "tap " + g + "btn_tab_member\nwait 1\ntap " + member + "btn_leave\n" + ok
+				+ "screen\ntap " + row + "btn_reserve\n" + ok + "screen\n"
 				+ "tap " + row + "btn_cancel_reserve\n" + ok + "screen\ntap " + row + "btn_reserve\n" + ok));
 			Assert.Contains(row + "lbl_guild_name \"Whales\"", s[0]);
 			Assert.Contains(row + "spr_private", s[0]);

@@ -60,6 +60,7 @@ public class MapTests
 			string screen = game.Screen();
 			Assert.Contains("ui_game_main/top/btn_station", screen);
 			Assert.DoesNotContain("ui_station/", screen);
+			Assert.DoesNotContain("ui_screen_fade/", screen);
 			Assert.True(Regex.Matches(screen, @"^npc_\d+\(Clone\) at", RegexOptions.Multiline).Count >= 5, screen);
 			float[] start = Live.At(screen, "fish_201");
 			Assert.NotEqual(new[] { 0f, 0f }, start);
@@ -81,11 +82,11 @@ public class MapTests
 			float[] end = Live.At(game.Screen(), "fish_201");
 			Assert.True(end[0] > start[0] + 11f && Live.Distance(end, new[] { 0f, 0f }) is > 30f and < 44f, $"{start[0]} -> {end[0]}, {end[1]}");
 
-			// J37: the station button leaves the map.
-			game.Type("tap ui_game_main/top/btn_station\nwait 2");
-			screen = game.Screen();
+			// J37, J114: the station button leaves the map, its fade ending on the station.
+			screen = game.Until(x => !x.Contains("ui_screen_fade/"), "tap ui_game_main/top/btn_station\nwait 2\n");
 			Assert.Contains("ui_station/btn_start_default", screen);
 			Assert.DoesNotContain("(Clone) at", screen);
+			Assert.DoesNotContain("ui_screen_fade/", screen);
 		}
 	}
 
@@ -110,6 +111,10 @@ public class MapTests
 			// G05: 50 kg earns the first weight reward, 30 gold.
 			big.Type("wait 1");
 			Assert.Contains("lbl_gold \"130\"", big.Screen());
+			// J11: swum off its prey, the small fish weighs an odd week's best, whose half ends in .5 (made so when even).
+			small.Type("touch 640 600\nwait 0.7\nrelease\nwait 1");
+			if (Live.Weight(small.Screen()) % 2 == 0)
+				server.Command("grow Small 1");
 
 			// G06: the small fish goes for the big one and is eaten.
 			smallScreen = Attack(small, "fish_301", "fish_201", x => x.Contains("ui_reward_dead/"));
@@ -117,6 +122,8 @@ public class MapTests
 			Assert.Contains("ui_reward_dead/title/Label \"Level 2\"", smallScreen);
 			Assert.Contains("ui_reward_dead/lbl_desc \"Small, you were eaten!\"", smallScreen);
 			Assert.Contains("ui_reward_dead/spr_stat/lbl_stat \"1\"", smallScreen);
+			Assert.Contains("ui_reward_dead/spr_mission/lbl_weight_desc \"Beat your best weight\"", smallScreen);
+			Assert.Contains("ui_reward_dead/spr_mission/lbl_weight_desc/lbl_fail \"Failed\"", smallScreen);
 			Assert.True(Live.Weight(big.Screen()) >= 70f);
 
 			// J59: the screenshot is saved.
@@ -130,8 +137,9 @@ public class MapTests
 			Assert.DoesNotContain("ui_reward_dead/", smallScreen);
 			Assert.Contains("ui_station/btn_start_half sprite: [button]", smallScreen);
 			Assert.Contains("ui_station/btn_start_linear sprite: [button]", smallScreen);
+			Assert.Matches("ui_station/lbl_weight_max \"Best weight this week: \\d*[13579] kg\"", smallScreen);
 
-			// The 90 % start costs 100 gold, more than the 60 left.
+			// The 90 % start costs 100 gold, more than the 60 left. The half start gives the weight its box names.
 			small.Type("tap ui_station/btn_start_linear\nwait 1");
 			Assert.Contains("ui_msg_box/lbl_desc \"Not enough gold.\"", small.Screen());
 			small.Type("tap ui_msg_box/btn_verify\ntap ui_station/btn_start_half\nwait 1");
@@ -143,6 +151,7 @@ public class MapTests
 			Assert.Equal(Live.Num(half.Groups[1].Value), Live.Weight(smallScreen));
 		}
 	}
+
 	[Fact]
 	public void RevivesOnTheSpotWhenEatenInABattle()
 	{
@@ -152,24 +161,26 @@ public class MapTests
 		{
 			host.Type(GameRun.CreateAccount("Host") + "tap ui_station/btn_start_default\nwait 6");
 			raider.Type(GameRun.CreateAccount("Raider").Replace("item_1", "item_2") + "tap ui_station/btn_start_default\nwait 6");
-			string hostScreen = null, raiderScreen = null;
-			for (int i = 0; i < 100 && (hostScreen == null || raiderScreen == null); i++)
-			{
-				hostScreen = hostScreen ?? Hunt(host, "fish_201", 20f);
-				raiderScreen = raiderScreen ?? Hunt(raider, "fish_301", 12f);
-			}
-			Assert.NotNull(hostScreen);
-			Assert.NotNull(raiderScreen);
+			// Both grown past the biting server fish that a battle brings (60 kg), the host the heavier, so only the host eats the raider.
+			host.Until(x => Live.At(x, "fish_201") != null);
+			// The host swims off the map's entry, where the raider arrives (fish that overlap from the start can't bump).
+			host.Type("touch 1000 360\nwait 1\nrelease\nwait 2");
+			raider.Until(x => Live.At(x, "fish_301") != null);
+			server.Command("grow Host 70");
+			server.Command("grow Raider 52");
+			string hostScreen = host.Until(x => Live.Weight(x) >= 80f);
+			Assert.True(Live.Weight(raider.Until(x => Live.Weight(x) >= 62f)) >= 62f);
+			Assert.True(Live.Weight(hostScreen) >= 80f);
 
 			// The lighter raider invades the host, first in the map's weight ranking, and goes for it in the battle.
 			raider.Type("tap ui_game_main/top/btn_station\nwait 3\ntap ui_game_main/top/btn_rank_weight\nwait 2\ntap ui_weight_rank/list/grid/item0\nwait 8");
-			raiderScreen = Attack(raider, "fish_301", "fish_201", x => Live.Weight(x) == 10f);
+			string raiderScreen = Attack(raider, "fish_301", "fish_201", x => Live.Weight(x) == 10f);
 			// G07: eaten in a battle, the raider comes back on the spot at its fish's weight instead of dying.
 			Assert.Equal(10f, Live.Weight(raiderScreen));
 			Assert.Contains("ui_game_main/top/lbl_timer", raiderScreen);
 			Assert.Contains("fish_301(Clone) at", raiderScreen);
 			Assert.DoesNotContain("ui_reward_dead/", raiderScreen);
-			Assert.True(Live.Weight(host.Screen()) > Live.Weight(hostScreen));
+			Assert.True(Live.Weight(host.Until(x => Live.Weight(x) > Live.Weight(hostScreen))) > Live.Weight(hostScreen));
 		}
 	}
 }

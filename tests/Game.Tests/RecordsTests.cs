@@ -78,8 +78,9 @@ public class RecordsTests
 				"tap ui_game_main/top/btn_rank_weight\nwait 2\nscreen\ntap ui_weight_rank/list/grid/item0\nwait 2\nscreen\n" +
 				openRecords + "tap " + record + "btn_mail\nwait 2\ntap " + mail + "\nwait 1\ntap " + detail + "btn_get_item\nwait 2\ntap " + record + "btn_close\nwait 1\n" +
 				"tap ui_game_main/top/btn_rank_weight\nwait 2\ntap ui_weight_rank/list/grid/item0\nwait 8\nscreen\n" +
-				"tap ui_game_main/top/btn_station\nwait 5\nscreen\n"));
-			Assert.Equal(4, s.Length);
+				"tap ui_game_main/top/btn_station\nwait 5\nscreen\n" +
+				"tap ui_game_main/top/btn_rank_weight\nwait 2\ntap ui_weight_rank/list/grid/item0\nwait 8\nscreen\n"));
+			Assert.Equal(5, s.Length);
 			// J62: the ranking lists the player in the map, with weight, fish and the invasion price.
 			const string row = "ui_weight_rank/list/grid/item0/back/";
 			Assert.Contains(row + "lbl_nickname \"Bob\"", s[0]);
@@ -98,6 +99,9 @@ public class RecordsTests
 			Assert.DoesNotContain("ui_station/", s[2]);
 			Assert.Contains("ui_station/btn_start_default", s[3]);
 			Assert.Contains(gold + "\"50\"", s[3]);
+			// Left early, the battle is over for the invader too: the next invasion goes.
+			Assert.Contains("ui_game_main/top/lbl_timer \"00:", s[4]);
+			Assert.Contains(gold + "\"0\"", s[4]);
 		}
 	}
 
@@ -150,7 +154,22 @@ public class RecordsTests
 			Assert.Contains("ui_game_main/top/lbl_timer \"00:", v);
 			Assert.Contains("fish_201(Clone) at (", v);
 			Assert.Contains(gold + "\"70\"", v);
+
+			// G13: past the league's last growth step in the battle, the fish leaves it for the next league's sea; the eater's battle ends.
+			server.Command("grow Val 2000");
+			v = victim.Until(x => x.Contains("ui_game_main/top/lbl_league \"Open Ocean\"") && x.Contains("fish_101(Clone) at") && !x.Contains("ui_screen_fade/"), "wait 6\n");
+			Assert.Contains("ui_game_main/top/lbl_league \"Open Ocean\"", v);
+			Assert.DoesNotContain("ui_game_main/top/lbl_timer", v);
+			Assert.DoesNotContain("fish_201(Clone)", v);
+			Assert.DoesNotContain("ui_game_main/top/lbl_timer", eater.Screen());
+
+			// J69/J70: the 1000 kg reward's egg comes by mail as the fish the server drew, given when claimed.
 			Assert.Contains("ui_station/btn_start_default", victim.Screen("tap ui_game_main/top/btn_station\nwait 5\n"));
+			v = victim.Screen(openRecords + "tap " + record + "btn_mail\nwait 2\ntap " + mail + "\nwait 1\n");
+			string egg = Regex.Match(v, detail + "type_fish/lbl_fish_name (\".+\")").Groups[1].Value;
+			Assert.NotEmpty(egg);
+			Assert.Contains(detail + "type_fish/spr_reward_fish/spr_fish sprite:icon_fish_", v);
+			Assert.Contains("ui_reward_fish/lbl_fish_name " + egg, victim.Screen("tap " + detail + "btn_get_item\nwait 3\n"));
 		}
 	}
 

@@ -21,12 +21,14 @@ public class StationTests
 				"tap ui_station/btn_store\nwait 0.3\nscreen\ntap ui_msg_box/btn_verify\nwait 0.5\ntap ui_station/btn_charge_free\nwait 0.3\nscreen\ntap ui_msg_box/btn_verify\nwait 0.5\n" +
 				"tap " + items + "btn_0\ntap " + items + "btn_1\ntap " + items + "btn_2\ntap " + items + "btn_item_help\nscreen\n" +
 				"tap ui_station/tooltip\ntap " + items + "btn_1\ntap ui_station/btn_pick_fish\nwait 0.5\nscreen\n" +
-				"tap ui_pick_fish/btn_buy\nwait 2\nscreen\nwait 5\nscreen\ntap ui_pick_fish/btn_ok\ntap ui_pick_fish/btn_buy\nwait 0.3\nscreen\n" +
+				"tap ui_pick_fish/btn_buy\nwait 2\ntap ui_station/btn_select_fish\nwait 0.3\nscreen\nwait 5\nscreen\ntap ui_pick_fish/btn_ok\ntap ui_pick_fish/btn_buy\nwait 0.3\nscreen\n" +
 				"tap ui_msg_box/btn_verify\ntap ui_pick_fish/btn_book\nwait 0.5\nscreen\ntap ui_book/list/grid/item1/1\nwait 0.5\nscreen\n" +
 				"tap ui_fish_detail/btn_close\nwait 0.5\ntap ui_book/btn_close\nwait 0.5\nscreen\ntap ui_pick_fish/btn_close\nwait 0.5\nscreen\n"));
 			Assert.Equal(15, s.Length);
 
 			// J24: gold, weight and its unit, nick and level in the station's HUD; J91 the first login's help pages.
+			// J114: the account's fade into the station has ended on the picture.
+			Assert.DoesNotContain("ui_screen_fade/", s[0]);
 			Assert.Contains(hud + "top/gold/lbl_gold \"100\"", s[0]);
 			Assert.Contains(hud + "bottom/desc/spr_bottom/lbl_weight \"10.00\"", s[0]);
 			Assert.Contains(hud + "bottom/desc/spr_bottom/spr_unit sprite:Img_Kg", s[0]);
@@ -54,8 +56,10 @@ public class StationTests
 			// J12: the hatchery.
 			Assert.Contains("ui_pick_fish/btn_buy", s[7]);
 			Assert.Contains("ui_pick_fish/btn_book", s[7]);
-			// J16 and J113: the egg hatches under the input block, the gold is taken, then the fish shows.
+			// J16 and J113: the egg hatches under the input block, which takes a tap meant for the fish choice; the gold is taken, then the fish shows.
 			Assert.Contains("ui_block", s[8]);
+			Assert.Contains("blocked: ui_station/btn_select_fish", s[7]);
+			Assert.DoesNotContain("ui_select_fish/", s[8]);
 			Assert.Contains(hud + "top/gold/lbl_gold \"0\"", s[8]);
 			Assert.DoesNotContain("ui_block", s[9]);
 			Assert.Contains("ui_pick_fish/lbl_fish_name \"", s[9]);
