@@ -100,24 +100,20 @@ public class MapTests
 			big.Type(GameRun.CreateAccount("Big") + "tap ui_station/btn_start_default\nwait 6");
 			// The small one reserves an item (40 of its 100 gold at the map's entry).
 			small.Type(GameRun.CreateAccount("Small").Replace("item_1", "item_2") + "tap ui_station/spr_back_item/btn_1\ntap ui_station/btn_start_default\nwait 6");
-			string bigScreen = null, smallScreen = null;
-			for (int i = 0; i < 150 && (bigScreen == null || smallScreen == null); i++)
-			{
-				bigScreen = bigScreen ?? Hunt(big, "fish_201", 50f);
-				smallScreen = smallScreen ?? Hunt(small, "fish_301", 22f);
-			}
+			// J11: the small one weighs 41 kg, this week's best, whose half (20.5) the confirm box rounds to 20.
+			small.Until(x => Live.At(x, "fish_301") != null);
+			server.Command("grow Small 31");
+			Assert.Equal(41f, Live.Weight(small.Until(x => Live.Weight(x) == 41f)));
+			string bigScreen = null;
+			for (int i = 0; i < 150 && bigScreen == null; i++)
+				bigScreen = Hunt(big, "fish_201", 50f);
 			Assert.NotNull(bigScreen);
-			Assert.NotNull(smallScreen);
 			// G05: 50 kg earns the first weight reward, 30 gold.
 			big.Type("wait 1");
 			Assert.Contains("lbl_gold \"130\"", big.Screen());
-			// J11: swum off its prey, the small fish weighs an odd week's best, whose half ends in .5 (made so when even).
-			small.Type("touch 640 600\nwait 0.7\nrelease\nwait 1");
-			if (Live.Weight(small.Screen()) % 2 == 0)
-				server.Command("grow Small 1");
 
 			// G06: the small fish goes for the big one and is eaten.
-			smallScreen = Attack(small, "fish_301", "fish_201", x => x.Contains("ui_reward_dead/"));
+			string smallScreen = Attack(small, "fish_301", "fish_201", x => x.Contains("ui_reward_dead/"));
 			// J58: the run's results.
 			Assert.Contains("ui_reward_dead/title/Label \"Level 2\"", smallScreen);
 			Assert.Contains("ui_reward_dead/lbl_desc \"Small, you were eaten!\"", smallScreen);
@@ -137,18 +133,16 @@ public class MapTests
 			Assert.DoesNotContain("ui_reward_dead/", smallScreen);
 			Assert.Contains("ui_station/btn_start_half sprite: [button]", smallScreen);
 			Assert.Contains("ui_station/btn_start_linear sprite: [button]", smallScreen);
-			Assert.Matches("ui_station/lbl_weight_max \"Best weight this week: \\d*[13579] kg\"", smallScreen);
+			Assert.Contains("ui_station/lbl_weight_max \"Best weight this week: 41 kg\"", smallScreen);
 
 			// The 90 % start costs 100 gold, more than the 60 left. The half start gives the weight its box names.
 			small.Type("tap ui_station/btn_start_linear\nwait 1");
 			Assert.Contains("ui_msg_box/lbl_desc \"Not enough gold.\"", small.Screen());
 			small.Type("tap ui_msg_box/btn_verify\ntap ui_station/btn_start_half\nwait 1");
-			Match half = Regex.Match(small.Screen(), "ui_msg_box/lbl_desc \"Start again at (\\d+) kg\\?\"");
-			Assert.True(half.Success);
-			small.Type("tap ui_msg_box/btn_ok\nwait 6");
-			smallScreen = small.Screen();
+			Assert.Contains("ui_msg_box/lbl_desc \"Start again at 20 kg?\"", small.Screen());
+			smallScreen = small.Until(x => x.Contains("ui_game_main/top/btn_station") && Live.Weight(x) > 0f, "tap ui_msg_box/btn_ok\nwait 6\n");
 			Assert.Contains("ui_game_main/top/btn_station", smallScreen);
-			Assert.Equal(Live.Num(half.Groups[1].Value), Live.Weight(smallScreen));
+			Assert.Equal(20f, Live.Weight(smallScreen));
 		}
 	}
 
