@@ -159,7 +159,7 @@ function endBattle(b, loser) {
 }
 function rejoin(a) {
 	for (const b of peers(a)) send(a, 'join', [1, 0, otherInfo(b)]);
-	const g = roomNpcs.get(a.room);
+	const g = npcsOf(a);
 	if (g) for (const n of g.npcs.values()) send(a, 'join', npcJoin(n));
 }
 

@@ -147,8 +147,11 @@ public sealed class Live : IDisposable
 
 	public void Type(string lines)
 	{
-		if (!opened && (opened = true))
+		if (!opened)
+		{
+			opened = true;
 			Until(x => x.Contains("ui_lobby/createAccount/btn_select_pawn"), "", 60);
+		}
 		process.StandardInput.Write(lines.Replace("\r", string.Empty).TrimEnd() + "\n");
 		process.StandardInput.Flush();
 	}

@@ -1,7 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -13,10 +10,6 @@ public class RecordsTests
 	const string openRecords = "tap ui_game_main/bottom/left/btn_menu\nwait 1\ntap ui_game_main/bottom/left/btn_message\nwait 2\n";
 
 	static string[] Screens(string output) => output.Split("--- screen")[1..];
-
-	// A finger where the fish at `to` swims, seen from the player's fish `me` in the screen's middle (45 pixels a unit below 100 kg).
-	static string Toward(float[] me, float[] to) =>
-		string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}\nwait 0.1\nrelease\nwait 1\n", 640 + (to[0] - me[0]) * 45, 360 + (to[1] - me[1]) * 45);
 
 	// Makes an account with the starter fish at that place in the lobby's list.
 	static string CreateAccount(string nickname, int fish) => GameRun.CreateAccount(nickname).Replace("grid/item_1", "grid/item_" + fish);
@@ -111,8 +104,9 @@ public class RecordsTests
 		for (int i = 0; i < 60 && !done(screen); i++)
 		{
 			float[] me = Live.At(screen, "fish_201");
-			screen = game.Screen(Toward(me, new[] { "npc_1001", "npc_1002" }.SelectMany(n => Regex.Matches(screen, "^" + n + @"\(Clone\) at .*$", RegexOptions.Multiline))
-				.Select(m => Live.At(m.Value, m.Value.Substring(0, 8))).OrderBy(p => Math.Abs(p[0] - me[0]) + Math.Abs(p[1] - me[1])).First()));
+			game.Touch(me, new[] { "npc_1001", "npc_1002" }.SelectMany(n => Regex.Matches(screen, "^" + n + @"\(Clone\) at .*$", RegexOptions.Multiline))
+				.Select(m => Live.At(m.Value, m.Value.Substring(0, 8))).OrderBy(p => Math.Abs(p[0] - me[0]) + Math.Abs(p[1] - me[1])).First());
+			screen = game.Screen("wait 1\n");
 		}
 		return screen;
 	}
@@ -130,7 +124,8 @@ public class RecordsTests
 			string v = victim.Screen(CreateAccount("Val", 0) + "tap ui_station/btn_start_default\nwait 8\n");
 			for (int i = 0; i < 15 && !v.Contains("ui_reward_dead/"); i++)
 			{
-				e = eater.Screen(Toward(Live.At(e, "fish_201"), Live.At(v, "fish_101")));
+				eater.Touch(Live.At(e, "fish_201"), Live.At(v, "fish_101"));
+				e = eater.Screen("wait 1\n");
 				v = victim.Screen();
 			}
 			// The eater is paid the eaten fish's price.
