@@ -587,7 +587,7 @@ public static class AccountInfo
 		if(items.ContainsKey(itemIndex) == true)
 			items[itemIndex] -= count;
 		else
-			items[itemIndex] = count;
+			items[itemIndex] = -count;
 	}
 	
 	public static bool HasItem(int itemIndex)

@@ -25,13 +25,14 @@ public class Encryption
             byte[] input = Encoding.UTF8.GetBytes(source);
             byte[] output = null;
  
-            MemoryStream ms = new MemoryStream();
-            ICryptoTransform encryptor = _tripleSP.CreateEncryptor(_tripleSP.Key, _tripleSP.IV);
-            CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write);
- 
-            cs.Write(input, 0, input.Length);
-            cs.FlushFinalBlock();
-            output = ms.ToArray();
+            using (MemoryStream ms = new MemoryStream())
+            using (ICryptoTransform encryptor = _tripleSP.CreateEncryptor(_tripleSP.Key, _tripleSP.IV))
+            using (CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
+            {
+                cs.Write(input, 0, input.Length);
+                cs.FlushFinalBlock();
+                output = ms.ToArray();
+            }
  
             return Convert.ToBase64String(output, 0, output.Length);
         }
@@ -48,11 +49,14 @@ public class Encryption
             byte[] input = Convert.FromBase64String(source);
             string output = string.Empty;
  
-            MemoryStream ms = new MemoryStream(input, 0, input.Length);
-            ICryptoTransform decryptor = _tripleSP.CreateDecryptor(_tripleSP.Key, _tripleSP.IV);
-            CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read);
-            StreamReader sr = new StreamReader(cs);
-            output = sr.ReadToEnd();
+            using (MemoryStream ms = new MemoryStream(input, 0, input.Length))
+            using (ICryptoTransform decryptor = _tripleSP.CreateDecryptor(_tripleSP.Key, _tripleSP.IV))
+            using (CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
+            using (StreamReader sr = new StreamReader(cs))
+            {
+                // Zero padding fills the last block with '\0', which is trimmed off.
+                output = sr.ReadToEnd().TrimEnd('\0');
+            }
  
             return output;
         }

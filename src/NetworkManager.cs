@@ -3000,7 +3000,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
             Send((int)ServerType.Game, eventName);
         }
         
-        if (block)
+        if (block && IsConnected((int)ServerType.Game))
         {
             BeginBlock();
         }
@@ -3391,7 +3391,10 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
     public void Send_JoinMap(int mapTableIndex)
     {
-        BeginPacket();
+        if (!BeginPacket())
+        {
+            return;
+        }
         {
             PushPacket(mapTableIndex);
         }

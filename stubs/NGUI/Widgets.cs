@@ -64,7 +64,7 @@ public class UILabel : UIWidget
 	public void UpdateNGUIText() { }
 
 	// NUL characters have no glyph, so they show as nothing.
-	public override string ToString() { return "\"" + (text ?? "").Replace("\0", "").Replace("\n", "\\n") + "\""; }
+	public override string ToString() { return "\"" + (text ?? "").Replace("\n", "\\n") + "\""; }
 }
 
 public abstract class UIBasicSprite : UIWidget

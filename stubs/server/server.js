@@ -321,7 +321,7 @@ game.on('connection', s => {
 		let p = [];
 		try {
 			const txt = typeof raw !== 'string' ? '[]' : ev === 'move' || raw[0] === '[' ? raw : dec(raw);
-			p = JSON.parse(txt).map(v => typeof v === 'string' ? v.replace(/\0+$/, '') : v);
+			p = JSON.parse(txt);
 		} catch (e) { return console.log('bad payload for', ev, e.message); }
 		const a = s.data.acc;
 		if (!a && ev !== 'login' && ev !== 'create_user') return;

@@ -30,8 +30,9 @@ public class AccountTests
 			Assert.DoesNotContain(lobby + "createAccount", screen);
 
 			// J114: the login's fade to the station ends on the picture.
+			// The stored nickname comes back without the stored cipher's padding.
 			screen = GameRun.Start(server, data, "acc1", "wait 6\nscreen\n");
-			Assert.Contains("ui_game_main/bottom/desc/lbl_nick_level \"Nemo Lv.1\"", screen);
+			Assert.Contains("ui_game_main/bottom/desc/lbl_nick_level \"Nemo Lv.1\"", screen, System.StringComparison.Ordinal);
 			Assert.DoesNotContain("ui_screen_fade/", screen);
 			Assert.DoesNotContain(lobby + "createAccount", screen);
 		}
