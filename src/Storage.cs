@@ -158,6 +158,7 @@ public class Storage : TMnSingleton<Storage>
 			
 			TMnSingleton<Storage>.Instance.StopCoroutine(reserved.coroutine);
 			removed.Add(reserved);
+			completedCount++;
 		}				
 		
 		for(int i = 0; i < removed.Count; ++i)
@@ -335,7 +336,14 @@ public class Storage : TMnSingleton<Storage>
 		if(fnCompleted != null)
 		{
 			Result result = new Result(data, customData);
-			fnCompleted(result);
+			try
+			{
+				fnCompleted(result);
+			}
+			catch(System.Exception e)
+			{
+				Debug.LogError(e);
+			}
 		}
 		
 		return true;
@@ -356,7 +364,14 @@ public class Storage : TMnSingleton<Storage>
 			{
 				Data data = new Data(reserved.rscName, reserved.rscName, reserved.rscName, null, null);
 				Result result = new Result(data, reserved.customData);
-				reserved.fnCompleted(result);			
+				try
+				{
+					reserved.fnCompleted(result);
+				}
+				catch(System.Exception e)
+				{
+					Debug.LogError(e);
+				}
 			}
 		}
 		

@@ -52,9 +52,8 @@ public class TableReaderGlobal : TableReader
 			return false;
 		}
 		
-		// Convert.ToSingle uses the current culture, so a decimal point may parse differently
-		// across locales; non-numbers throw.
-		value = Convert.ToSingle(hash[key]);
+		// The table writes a decimal point, so it is read in the invariant culture; non-numbers throw.
+		value = Convert.ToSingle(hash[key], System.Globalization.CultureInfo.InvariantCulture);
 		return true;
 	}
 	

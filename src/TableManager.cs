@@ -592,7 +592,7 @@ public class TableManager : TSingleton<TableManager>
 			float nowWeight		= (float)param2 / (float)param3 * 100;
 			for (int i = 0; i < tblTutorials.Count; ++i)
 			{
-				if (prevWeight >= tblTutorials[i].Data)
+				if (!(prevWeight < tblTutorials[i].Data))
 					continue;
 
 				if (nowWeight < tblTutorials[i].Data)

@@ -40,12 +40,13 @@ public abstract class TableReader
 			// Enums, ints and bools in the table JSON are parsed through JsonEnumConverter.
 			tables = JsonConvert.DeserializeObject<Table[]>(jsonValue, new JsonEnumConverter() );
 			
-			// Loaded is set only when parsing succeeds. If parsing fails the exception is
-			// swallowed and null is returned, so a reader must handle a null array.
+			// Loaded is set only when parsing succeeds. If parsing fails the exception goes on to
+			// the reader's caller.
 			Loaded = true;
 		}
 		catch (Exception)
 		{
+			throw;
 		}
 		
 

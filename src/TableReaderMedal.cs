@@ -43,7 +43,7 @@ public class TableReaderMedal : TableReader {
 			upper = dataList [i + 1];
 
 			if (lower.KillBound > killCount) {
-				continue;
+				return null;
 			}
 
 			if (upper.KillBound <= killCount) {
@@ -53,8 +53,7 @@ public class TableReaderMedal : TableReader {
 			return lower;
 		}
 
-		// Counts below the first bound also end here and get the last tier, and a table with one
-		// row returns null.
+		// Counts from the last bound up end here with the last tier; a table with one row returns null.
 		return upper;
 	}
 }

@@ -21,14 +21,13 @@ public class TableReaderWeekRanking : TableReader
 	}
 
 	/// <summary>
-	/// The loop stops one short, so the last band is never range-checked; any rank not matched
-	/// earlier gets it, and an empty list gives null.
+	/// A rank that no band holds gets the last band, and an empty list gives null.
 	/// </summary>
 	public TableWeekRanking GetTable(int rank)
 	{
 		TableWeekRanking tempData = null;
 
-		for (int i = 0; i < dataList.Count - 1; i++) {
+		for (int i = 0; i < dataList.Count; i++) {
 			tempData = dataList [i];
 
 			// 해당 범위가 나임.

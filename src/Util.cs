@@ -173,7 +173,7 @@ public partial class Util
       // ext may be given with or without a dot. A null ext throws here.
       if (ext.Length > 0)
       {
-        if (ext.LastIndexOf(".") != ext.Length - 1)
+        if (ext.IndexOf(".") != 0)
         {
           _stringBuilder.Append(".");
         }
@@ -488,10 +488,10 @@ public partial class Util
       temp = temp.Replace("\"", string.Empty);
 
       string[] nums = temp.Split(',');
-      result.r = float.Parse(nums[0]);
-      result.g = float.Parse(nums[1]);
-      result.b = float.Parse(nums[2]);
-      result.a = float.Parse(nums[3]);
+      result.r = float.Parse(nums[0], System.Globalization.CultureInfo.InvariantCulture);
+      result.g = float.Parse(nums[1], System.Globalization.CultureInfo.InvariantCulture);
+      result.b = float.Parse(nums[2], System.Globalization.CultureInfo.InvariantCulture);
+      result.a = float.Parse(nums[3], System.Globalization.CultureInfo.InvariantCulture);
       return true;
     }
     catch (Exception ex)
@@ -709,7 +709,7 @@ public partial class Util
 
     // The sign is chosen from this expression, and the acos assumes A and B are unit vectors;
     // otherwise the dot can leave [-1,1] and produce NaN.
-    if (A.y * B.x + A.x*B.y > 0)
+    if (A.x * B.y - A.y * B.x > 0)
       return Mathf.Acos(dotProduct);
     else
       return -Mathf.Acos(dotProduct);
@@ -822,8 +822,9 @@ public partial class Util
     {
       File.WriteAllBytes(fullPathName, bytes);
     }
-    catch (Exception ex)
+    catch (Exception)
     {
+      throw;
     }
   }
 

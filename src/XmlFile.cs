@@ -77,6 +77,7 @@ public class XmlFile
 		}
 		catch(Exception)
 		{
+			return false;
 		}
 		
 		// 성공
@@ -108,6 +109,7 @@ public class XmlFile
 		}
 		catch(Exception)
 		{
+			return false;
 		}
 
 		// 성공
@@ -124,20 +126,21 @@ public class XmlFile
 		// 닫는다
 		Close();
 
-		// The bytes are decoded as UTF-8 before LoadXml parses them.
+		// The bytes are decoded as UTF-8, without a leading byte order mark, before LoadXml parses them.
 		try
 		{
 			// 문서를 만든다
 			_document = new XmlDocument();
 
 			// 문자열로 바꾼다
-			string str = System.Text.Encoding.UTF8.GetString(bytes);
+			string str = System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
 			
 			// 로드한 다음
 			_document.LoadXml(str);
 		}
 		catch(Exception)
 		{
+			return false;
 		}
 		
 		// 성공
@@ -191,9 +194,9 @@ public class XmlFile
 	}
 	public XmlElement AddElement(XmlNode parentNode, string elementName, float value)
 	{
-		// ToString here and float.Parse in InnerFloat both use the current culture, so values
-		// round-trip only under matching decimal separators.
-		return AddElement(parentNode, elementName, value.ToString());
+		// ToString here and float.Parse in InnerFloat both use the invariant culture, so values
+		// round-trip whatever the device's decimal separator.
+		return AddElement(parentNode, elementName, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 	}
 	public XmlElement AddElement(XmlNode parentNode, string elementName, int value)
 	{
@@ -265,7 +268,7 @@ public class XmlFile
 		if(node[name] == null)
 			return 0.0f;
 		
-		return float.Parse(node[name].InnerText);
+		return float.Parse(node[name].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public int InnerInt(XmlNode node, string name)
