@@ -30,8 +30,8 @@ public class BuffEntity
 		// The duration is measured against server time; for example, a finish time 5 s after
 		// ServerNow gives 5.
 		float duration = (float)(finishTime - AccountInfo.ServerNow).TotalSeconds;
-		// Re-adding a running buff only stores the extension; the current wait is not restarted.
-		if (isBuffing) addLifeTime = duration;
+		// Re-adding a running buff only stores its new end; the current wait is not restarted.
+		if (isBuffing) addLifeTime = Time.time + duration;
 		else coroutineBuff = owner.fsm.StartCoroutine(ProcWaiting(owner, duration));
 
 		// 내 캐릭터이거나 투명화 상태가 아닐 경우 
@@ -191,10 +191,10 @@ public class BuffEntity
 
 		yield return new WaitForSeconds(duration);
 
-		// An extension restarts the wait, passing the original duration.
+		// An extension restarts the wait for the time left until the stored end.
 		if (addLifeTime > 0)
 		{
-			coroutineBuff = owner.fsm.StartCoroutine(ProcWaiting(owner, duration));
+			coroutineBuff = owner.fsm.StartCoroutine(ProcWaiting(owner, addLifeTime - Time.time));
 			addLifeTime = 0;
 
 			yield break;

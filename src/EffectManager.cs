@@ -80,10 +80,10 @@ public class EffectManager : TMnSingleton<EffectManager> {
 			return null;
 		}
 
-		// If the pawn has no mouth slot the already created clone is returned as null but stays in
-		// the scene unattached.
+		// If the pawn has no mouth slot the already created clone is destroyed and null returned.
 		var slotMouth = pawn.FindSlot( "slot_mouth" );
 		if( slotMouth == null ) {
+			UnityEngine.Object.Destroy( clone );
 			return null;
 		}
 
@@ -175,6 +175,7 @@ public class EffectManager : TMnSingleton<EffectManager> {
 
 		var slotMouth = pawn.FindSlot( "slot_mouth" );
 		if( slotMouth == null ) {
+			UnityEngine.Object.Destroy( clone );
 			return null;
 		}
 

@@ -43,7 +43,8 @@ public class MapSpawn : MonoBehaviour
 			// Walks backwards so removing an entry does not skip the next one.
 			for(int i = npcList.Count - 1; i >= 0; --i)
 			{
-				if(!npcList[i].IsAlive)
+				Pawn pawn = npcList[i].Target as Pawn;
+				if(pawn == null || pawn.IsDead())
 				{
 					npcList.Remove(npcList[i]);
 				}

@@ -77,6 +77,14 @@ internal class MnAutoVisible : MonoBehaviour
         }
     }
 
+    // Re-enabled after Start, the refresh loop that OnDisable stopped starts again.
+    void OnEnable()
+    {
+        if (myTransform != null) {
+            coroutine = StartCoroutine(ProcUpdate());
+        }
+    }
+
     void OnDisable()
     {
         if (coroutine != null) {

@@ -75,6 +75,14 @@ internal class MnAutoVisibleChild : MonoBehaviour
         }
     }
 
+    // Re-enabled after Start, the refresh loop that OnDisable stopped starts again.
+    void OnEnable()
+    {
+        if (myTransform != null) {
+            coroutine = StartCoroutine(ProcUpdate());
+        }
+    }
+
     void OnDisable()
     {
         if (coroutine != null) {

@@ -20,6 +20,7 @@ public class MnDownloadTexture : MonoBehaviour
     }
     Texture2D mTex;
     Coroutine coroutine;
+    WWW www;
     LoadState loadState;
 
     void Awake()
@@ -32,11 +33,12 @@ public class MnDownloadTexture : MonoBehaviour
     {
         this.url = url;
 
-        // A load already in flight is stopped, so a slow old response cannot overwrite the new
-        // url.
+        // A load already in flight is stopped and its download released, so a slow old response
+        // cannot overwrite the new url.
         if (coroutine != null)
         {
             StopCoroutine(coroutine);
+            www.Dispose();
             coroutine = null;
         }
 
@@ -62,7 +64,7 @@ public class MnDownloadTexture : MonoBehaviour
         // refreshes do not pile up textures.
         if (mTex != null) Destroy(mTex);
 
-        WWW www = new WWW(url);
+        www = new WWW(url);
         yield return www;
         
 

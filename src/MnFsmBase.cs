@@ -101,6 +101,7 @@ public abstract class MnFsmBase : MonoBehaviour
  
             StartCoroutine(EnterState());
         } catch (Exception e) {
+            Debug.LogError(e);
         }
     }
  

@@ -44,11 +44,11 @@ public class MoveCurve : MonoBehaviour
 		// This is normalized time from 0 to 1. A duration of 0 divides to infinity or NaN, and the
 		// move ends on the first frame.
 		float runningTime = (Time.time - beginTime) / duration;
-		// The last frame ends at t just under 1 and is not snapped to `to`, so the object stops
-		// slightly short.
+		// Past the end the object is set on `to` before the callback.
 		if (runningTime > 1f)
 		{
 			started = false;
+			myTransform.localPosition = to;
 			if (fnCompleted != null)
 				fnCompleted(gameObject);
 			return;
@@ -75,14 +75,13 @@ public class MoveCurve : MonoBehaviour
 		this.fnCompleted	= fnCompleted;
 		beginTime		= Time.time;
 
-		// The z component uses offset.y as its range, and offset.z is ignored.
 		Vector3 randomOffset	= new Vector3(	UnityEngine.Random.Range(-offset.x, offset.x),
 												UnityEngine.Random.Range(-offset.y, offset.y),
-												UnityEngine.Random.Range(-offset.y, offset.y));
+												UnityEngine.Random.Range(-offset.z, offset.z));
 
 		Vector3 randomOffset2	= new Vector3(	UnityEngine.Random.Range(-offset.x, offset.x),
 												UnityEngine.Random.Range(-offset.y, offset.y),
-												UnityEngine.Random.Range(-offset.y, offset.y));
+												UnityEngine.Random.Range(-offset.z, offset.z));
 
 		// The control points scale the positions themselves, so the curve shape depends on where
 		// the points sit relative to the origin. For example, with factorB 0.75 and from=(0,0) and

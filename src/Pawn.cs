@@ -508,9 +508,8 @@ public class Pawn
         }
         else
         {
-            // A one-shot animation is followed by the last looping one. If no loop has played yet,
-            // lastLoopAnimation is null and gets queued as it is.
-            if (addLastLoopAni)
+            // A one-shot animation is followed by the last looping one, if a loop has played yet.
+            if (addLastLoopAni && lastLoopAnimation != null)
                 AddAnimation(lastLoopAnimation, true, 0);
         }
 
@@ -637,8 +636,8 @@ public class Pawn
         PlayAnimation("hit", false);
 
         // The bite effect plays only on the bite that will break through, meaning a shield count
-        // of 1 or lower before the decrement.
-        if (this.shieldCount <= 1)
+        // of 0 or lower before the decrement.
+        if (this.shieldCount <= 0)
         {
             var goBloodParticle = attacker.FindSlot("slot_mouth");
             EffectManager.Play("fx_bite", Vector3.zero, attacker.scale, goBloodParticle);
@@ -691,8 +690,12 @@ public class Pawn
     }    
     IEnumerator HidingUpdateProc()
     {
-        mnAutoVisibleChild.enabled = false;
-        mnAutoVisible.enabled = false;
+        // Only remote pawns have the culling components.
+        if (mnAutoVisible != null)
+        {
+            mnAutoVisibleChild.enabled = false;
+            mnAutoVisible.enabled = false;
+        }
 
         while (hiding)
         {
@@ -709,8 +712,11 @@ public class Pawn
         }
         renderer.enabled = true;
 
-        mnAutoVisibleChild.enabled = true;
-        mnAutoVisible.enabled = true;
+        if (mnAutoVisible != null)
+        {
+            mnAutoVisibleChild.enabled = true;
+            mnAutoVisible.enabled = true;
+        }
     }
 
     public bool CanPuffUp()
@@ -844,7 +850,7 @@ public class Pawn
     {
         // The first move snaps the pawn into place. Later moves are queued into aiMove, or parked
         // while the pawn is still loading.
-        if (!gotFirstMoveInfo)
+        if (gameObject != null && !gotFirstMoveInfo)
         {
             transform.position = moveInfo.pos;
             transform.rotation = moveInfo.rot;
@@ -1323,10 +1329,12 @@ public class Pawn
     void OnHudCompleted(Storage.Result result)
     {
         goHud = Storage.Create(result.data.pathFilename);
-        // The check is on the pawn's gameObject rather than goHud, so a pawn destroyed before the
-        // HUD loads still leaves a spawned HUD.
+        // A pawn destroyed or never spawned before the HUD loads takes the HUD with it.
         if (gameObject == null)
+        {
+            GameObject.Destroy(goHud);
             return;
+        }
 
         Util.AttachTo(TSingleton<UIManager>.Instance.goRoot, goHud);
 

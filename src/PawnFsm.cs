@@ -36,6 +36,7 @@ public class PawnFsm : MnFsmBase
 		if( null != coroutineIdleAction ) { base.StopCoroutine( coroutineIdleAction ); coroutineIdleAction = null; }
 		if( null != coroutinePatrol ) { base.StopCoroutine( coroutinePatrol ); coroutinePatrol = null; }
 		if( null != coroutineAlert ) { base.StopCoroutine( coroutineAlert ); coroutineAlert = null; }
+		if( null != coroutineAuto ) { base.StopCoroutine( coroutineAuto ); coroutineAuto = null; }
 	}
 
 	void ProcessCollision( Collider2D collider )
@@ -127,6 +128,8 @@ public class PawnFsm : MnFsmBase
 
 	IEnumerator Alert_Exit()
 	{
+		// Leaving Alert by any route (death, disappearing) ends the alert polling.
+		if( null != coroutineAlertUpdate ) { base.StopCoroutine( coroutineAlertUpdate ); coroutineAlertUpdate = null; }
 		yield break;
 	}
 

@@ -54,6 +54,7 @@ public class PawnManager : TSingleton<PawnManager>
 			this.pawns[i] = null;
 		}
 		this.pawns.Clear();
+		this.pawnsForRemove.Clear();
 		this.pawnHash.Clear();
 		SpawnManager.Instance.totalCreatedCount = 0;
 	}
@@ -66,6 +67,8 @@ public class PawnManager : TSingleton<PawnManager>
         {
             if (this.pawns[i] == this.player)
                 continue;
+            if (this.pawns[i].localNpc == true)
+                SpawnManager.Instance.totalCreatedCount--;
             this.pawnHash.Remove(this.pawns[i].serverID);
             this.pawns[i].Destroy();
             this.pawns.Remove(this.pawns[i]);
@@ -149,7 +152,9 @@ public class PawnManager : TSingleton<PawnManager>
 			if (pawn.localNpc == true)
 				SpawnManager.Instance.totalCreatedCount--;
 			
-			this.pawnHash.Remove(pawn.serverID);
+			// A pawn replaced under its serverID leaves the new one's entry in the hash.
+			if (this.FindByServerID(pawn.serverID) == pawn)
+				this.pawnHash.Remove(pawn.serverID);
 			this.pawns.Remove(pawn);
 			pawn.Destroy();
 			this.pawnsForRemove.Remove(pawn);
@@ -298,7 +303,7 @@ public class PawnManager : TSingleton<PawnManager>
 
 		float mapSize = SceneManager.Instance.GetMapSizeSqr();
 		
-		List<Vector3> escapePosList = GetEscapePortalPos();
+		List<Vector3> escapePosList = null;
 		if (escapePortal)
 			escapePosList = GetEscapePortalPos();
 
@@ -478,7 +483,7 @@ public class PawnManager : TSingleton<PawnManager>
 			results.Add(pawn);
 		}
 		
-		results.Sort((Pawn a, Pawn b)=>{ return (a.distanceFromPlayer < b.distanceFromPlayer) ? -1 : 1; });
+		results.Sort((Pawn a, Pawn b)=>{ return a.distanceFromPlayer.CompareTo(b.distanceFromPlayer); });
 	}
 	
 	public void RemoveAllServerObjectExceptPlayer()
@@ -537,7 +542,7 @@ public class PawnManager : TSingleton<PawnManager>
 
 	/// <summary>
 	/// A new pawn with a serverID already in the hash replaces the old one, which is queued for
-	/// removal and dropped from the hash now.
+	/// removal and replaced in the hash now.
 	/// </summary>
 	public Pawn MakePawn(MakePawnInfo info)
 	{
@@ -548,7 +553,7 @@ public class PawnManager : TSingleton<PawnManager>
 		this.pawns.Add(pawn);
 		if (this.pawnHash.ContainsKey(pawn.serverID) == true)
 			this.Remove(this.pawnHash[pawn.serverID]);
-		this.pawnHash.Add(pawn.serverID, pawn);
+		this.pawnHash[pawn.serverID] = pawn;
 		
 		return pawn;
 	}
