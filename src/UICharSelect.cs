@@ -108,9 +108,19 @@ public class UICharSelect : MonoBehaviour {
 	
 	void CreateScrollList() {
 		UICenterOnChild uiCenterOnChild = Util.GetComponent<UICenterOnChild>(uiGrid.gameObject);
-		// The handler is added with += on each build, so showing the screen again stacks further
-		// OnCentered calls.
+		// Removed first so that showing the screen again keeps a single OnCentered handler.
+		uiCenterOnChild.onCenter -= OnCentered;
 		uiCenterOnChild.onCenter += OnCentered;
+
+		// A second showing starts again from the template alone, without the last pawns.
+		for (int i = 0; i < pawnUIInfoList.Count; i++) {
+			Object.Destroy(pawnUIInfoList[i].pawnUI.gameObject);
+		}
+		pawnUIInfoList.Clear();
+		for (int i = uiGrid.transform.childCount - 1; i > 0; i--) {
+			Object.Destroy(uiGrid.GetChild(i).gameObject);
+		}
+		countCreated = 0;
 
 		List<PawnUIInfoEx> list = GetPawnList();
 		totalCount = list.Count;

@@ -501,6 +501,8 @@ public class UIGameMain : MonoBehaviour
         {
             StopCoroutine(coroutineTimer);
             coroutineTimer = null;
+            tweenAlphaTimer.duration = tweenTimerDuration;
+            tweenAlphaOverlay.duration = tweenOverLayDuration;
         }
         if (coroutineNotice != null)
         {
@@ -549,6 +551,8 @@ public class UIGameMain : MonoBehaviour
             }
             else
             {
+                if (coroutineCloseChat != null)
+                    StopCoroutine(coroutineCloseChat);
                 coroutineCloseChat = StartCoroutine(CloseChatProc());
             }
             inputChat.gameObject.SetActive(!inputChat.gameObject.activeSelf);
@@ -762,6 +766,8 @@ public class UIGameMain : MonoBehaviour
 
         inputChat.value = string.Empty;
 
+        if (coroutineCloseChat != null)
+            StopCoroutine(coroutineCloseChat);
         coroutineCloseChat = StartCoroutine(CloseChatProc());
     }
 
@@ -937,6 +943,8 @@ public class UIGameMain : MonoBehaviour
         {
             StopCoroutine(coroutineTimer);
             coroutineTimer = null;
+            tweenAlphaTimer.duration = tweenTimerDuration;
+            tweenAlphaOverlay.duration = tweenOverLayDuration;
         }
         if (coroutineSonar != null)
         {

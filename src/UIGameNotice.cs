@@ -36,6 +36,7 @@ public class UIGameNotice : MonoBehaviour {
         // any button press opens nothing further.
         if (tryingClose)
         {
+            tryingClose = false;
             // Pending notices come first; attendance and tutorial wait until no notice is left.
             SpecialEventInfo info = AccountInfo.GetNextNotice(null);
             if (info != null)

@@ -200,7 +200,8 @@ public class UILobby : MonoBehaviour
             return;
         }
 
-        nickname = inputNickname.value;
+        // Spaces are removed before the checks, so they test the name that is sent.
+        nickname = inputNickname.value.Replace(" ", string.Empty);
         if (string.IsNullOrEmpty(nickname))
         {
             lblDesc.text = Tm.Text("T_INPUT_NICKNAME");
@@ -218,7 +219,7 @@ public class UILobby : MonoBehaviour
         }
 
         // Rejects names that still contain the default prompt text placed in the field.
-        if (nickname.Contains(Tm.Text("T_UI_NICNAME_INPUT")))
+        if (inputNickname.value.Contains(Tm.Text("T_UI_NICNAME_INPUT")))
         {
             lblDesc.text = Tm.Text("T_UI_NICNAME_DESC");
             return;
@@ -230,9 +231,6 @@ public class UILobby : MonoBehaviour
             return;
         }
 
-        // Spaces are removed only after the length checks, so the name sent can be shorter than
-        // nicknameMin.
-        nickname = nickname.Replace(" ", string.Empty);
         inputNickname.value = nickname;
 
         // The button stays disabled until other code enables it again, which blocks duplicate
@@ -269,6 +267,9 @@ public class UILobby : MonoBehaviour
         for (int i = 0; i < children.Count; i++)
         {
             UIScrollViewItem scrollViewItem = children[i].GetComponent<UIScrollViewItem>();
+            // A slot whose fish has not loaded has no item yet.
+            if (scrollViewItem == null)
+                continue;
             // The chosen fish is drawn full colour and on top; the others are greyed and drawn
             // behind.
             if (scrollViewItem.info == info)

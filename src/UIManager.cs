@@ -199,7 +199,7 @@ public class UIManager : TSingleton<UIManager>
 		if (uiCamera == null)
 			return;
 		
-		uiCamera.enabled = block;
+		uiCamera.enabled = !block;
 	}
 	
 	/// <summary>
@@ -294,7 +294,7 @@ public class UIManager : TSingleton<UIManager>
             return;
 
         UIGameMain uiGameMain = UIManager.Instance.gameMain.GetComponent<UIGameMain>();
-        uiGameMain.ShowNotice(notice, period, 5f, 1);
+        uiGameMain.ShowNotice(notice, period, 5f, count);
     }
 
     public static void ShowGMNotice(GMNoticeInfo info)

@@ -68,6 +68,7 @@ public class UINotice : MonoBehaviour
 		// OnOpenContents stops it.
 		if (tryingClose)
 		{
+			tryingClose = false;
 			SpecialEventInfo nextNotice = AccountInfo.GetNextNotice(info);
 			if (nextNotice != null)
 			{

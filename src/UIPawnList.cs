@@ -175,10 +175,15 @@ public class UIPawnList : MonoBehaviour {
 				}
 			}
 
-			// The last frame sees t just below 1, so the final scale may stop slightly short of
-			// pawnScale or centerScale.
+			// The last frame sees t just below 1, so the final scales are set after the loop.
 			elapsedTime += Time.deltaTime;
 			yield return null;
+		}
+		if( centerPawnUIOld != null ) {
+			centerPawnUIOld.transform.localScale = Vector3.one * pawnScale;
+		}
+		if( centerPawnUI != null ) {
+			centerPawnUI.transform.localScale = Vector3.one * centerScale;
 		}
 
 		centerCoroutine = null;

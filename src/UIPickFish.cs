@@ -143,6 +143,9 @@ public class UIPickFish : MonoBehaviour
 			goBtnBuy.SetActive(true);
 			goBtnOk.SetActive(false);
 			sprEgg.gameObject.SetActive(true);
+			// A hatch stopped early leaves its effects on.
+			goEggEffect.SetActive(false);
+			goSperms.SetActive(false);
 			
 			aniEgg.Play("ui_egg_1");
 
@@ -151,9 +154,8 @@ public class UIPickFish : MonoBehaviour
 		else if (mode == UIMode.Result)
 		{
 			tblChar = TableManager.GetTableChar(charTableIndex);
-			// An unknown fish index returns before the screen is blocked, so ProcShowChar keeps
-			// waiting for a fish that never loads.
-			if (tblChar == null) return;
+			// An unknown fish index is handled as a failed purchase, back to Ready.
+			if (tblChar == null) { OnResultBuy(false, false); return; }
 
 			// Input stays blocked until the fish is shown or its load fails.
 			UIManager.BlockScreen(true);
@@ -176,6 +178,7 @@ public class UIPickFish : MonoBehaviour
         if (go == null)
         {
             UIManager.BlockScreen(false);
+            OnResultBuy(false, false);
             return;
         }
 

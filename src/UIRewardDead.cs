@@ -219,7 +219,7 @@ public class UIRewardDead : MonoBehaviour
 
 	private void OnSaveScreenshot( GameObject go)
 	{
-        Texture2D srcTexture = texScreenShot.mainTexture as Texture2D;
+        Texture2D srcTexture = texScreenshot;
         ScreenshotManager.SaveImage( srcTexture, filename, "png");
 	}
 

@@ -148,8 +148,7 @@ public class UIScrollList : MonoBehaviour {
 		float t = 0f;
 		float beginOld = centerItemOld == null ? 0f : centerItemOld.transform.localScale.x;
 		float beginNew = centerItem == null ? 0f : centerItem.transform.localScale.x;
-		// With itemScaleTime 0 the loop never runs, so scales are never animated and stay as they
-		// are.
+		// With itemScaleTime 0 the loop never runs and the final scales below are set at once.
 		while( elapsedTime < itemScaleTime ) {
 			t = elapsedTime / itemScaleTime;
 			if( centerItemOld != null ) {
@@ -169,6 +168,12 @@ public class UIScrollList : MonoBehaviour {
 
 			elapsedTime += Time.deltaTime;
 			yield return null;
+		}
+		if( centerItemOld != null ) {
+			centerItemOld.transform.localScale = Vector3.one * itemScale;
+		}
+		if( centerItem != null ) {
+			centerItem.transform.localScale = Vector3.one * itemCenterScale;
 		}
 
 		centerCoroutine = null;

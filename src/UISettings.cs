@@ -244,7 +244,7 @@ public class UISettings : MonoBehaviour
 		// Only reserved here; the language is committed in OnApplyLanguage, which restarts from
 		// the first scene so every text is reloaded.
 		reservedLanguage = reserved;
-		UIManager.Verify(Tm.Text("T_UI_SETTINGS_READY"), null, false);
+		UIManager.Verify(Tm.Text("T_UI_SETTINGS_READY"), OnApplyLanguage, false);
     }
 	
 	

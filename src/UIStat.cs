@@ -139,13 +139,16 @@ public class UIStat : MonoBehaviour
         }
 
         UICenterOnChild centerOnChidl = uiGrid.gameObject.GetComponent<UICenterOnChild>();
-        // Subscribes on every OnShow without ever unsubscribing, so each showing adds one more
-        // OnCentered handler.
+        // Removed first so each showing keeps a single OnCentered handler.
         if (centerOnChidl != null)
+        {
+            centerOnChidl.onCenter -= OnCentered;
             centerOnChidl.onCenter += OnCentered;
+        }
 
         // Uses the full passive table, including Use == 0 records, and assumes the grid has at
-        // least GetCount() children.
+        // least GetCount() children. The order counts only enabled passives, as the dots do.
+        int order = 0;
         for (int i = 0; i < TableManager.tableReaderPassive.GetCount(); i++)
         {
             tr = uiGrid.transform.GetChild(i);
@@ -154,10 +157,10 @@ public class UIStat : MonoBehaviour
             TablePassive record = TableManager.tableReaderPassive.GetTableByArray(i);
 
             UIPassiveInfo uip = new UIPassiveInfo();
-            uip.Set(record, i);
+            uip.Set(record, record.Use == 0 ? -1 : order++);
 
-            // Adds a new UIScrollViewItem on each showing. The centered item is read from this
-            // component.
+            // Adds the slot's UIScrollViewItem on the first showing and reuses it after. The
+            // centered item is read from this component.
             UIScrollViewItem si = Util.AddComponent<UIScrollViewItem>(tr.gameObject);
             si.Set(gameObject, uip);
 
@@ -434,9 +437,9 @@ public class UIStat : MonoBehaviour
     private Coroutine coroutineAddSpeed;
     private void OnPressAddSpeed(GameObject go, bool isPressed)
     {
-        // With no points left, both press and release are ignored, so a release after the points
-        // run out does not stop the coroutine or send the reserve.
-        if (AccountInfo.pawnInfo.statLeftPoint <= 0)
+        // With no points left a press is ignored; a release still stops the coroutine and sends
+        // the reserve.
+        if (isPressed && AccountInfo.pawnInfo.statLeftPoint <= 0)
             return;
 
         if (isPressed)
@@ -483,7 +486,7 @@ public class UIStat : MonoBehaviour
     private Coroutine coroutineAddAgility;
     private void OnPressAddAgility(GameObject go, bool isPressed)
     {
-        if (AccountInfo.pawnInfo.statLeftPoint <= 0)
+        if (isPressed && AccountInfo.pawnInfo.statLeftPoint <= 0)
             return;
 
         if (isPressed)
@@ -521,7 +524,7 @@ public class UIStat : MonoBehaviour
     private Coroutine coroutineAddGrowth;
     private void OnPressAddGrowth(GameObject go, bool isPressed)
     {
-        if (AccountInfo.pawnInfo.statLeftPoint <= 0)
+        if (isPressed && AccountInfo.pawnInfo.statLeftPoint <= 0)
             return;
 
         if (isPressed)

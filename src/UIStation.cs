@@ -511,7 +511,7 @@ public class UIStation : MonoBehaviour
 		int	totalConsumeGold	= 0;
 		for( int i=0; i< btnItems.Count; i++ )
 		{
-			if( !btnItems[i].selected ){ continue; }
+			if( !btnItems[i].selected || AccountInfo.HasItem(btnItems[i].tblItem.Index) ){ continue; }
 			totalConsumeGold	+= btnItems[i].tblItem.ConsumeGold;
 		}
 		return	totalConsumeGold;

@@ -86,8 +86,9 @@ public class UIWeightRankItem : MonoBehaviour {
 
     private void OnInvade(GameObject go)
     {
-        // index comes from the last SetData. If the list has shrunk since then, this indexer can
-        // throw.
+        // index comes from the last SetData; a row left past a list that has shrunk since is ignored.
+        if (index >= AccountInfo.realtimeRankInfos.Count)
+            return;
         WeightRankInfo info = AccountInfo.realtimeRankInfos[index];
         if (info == null)
             return;

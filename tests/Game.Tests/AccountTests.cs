@@ -42,6 +42,7 @@ public class AccountTests
 	[InlineData("", "Please enter a nickname.")]
 	[InlineData("ABCDEFGHIJKLMNOPQRSTUVWXYZ", "too long")]
 	[InlineData("mybadword", "not allowed")]
+	[InlineData("b a d w o r d", "not allowed")]
 	public void RefusesABadNickname(string nickname, string message)
 	{
 		using (GameServer server = new GameServer())

@@ -92,7 +92,7 @@ public class StationTests
 			string[] s = Screens(GameRun.Start(server, data, "set1", GameRun.CreateAccount("Dory") +
 				"tap ui_help/btn_right\ntap ui_help/btn_right\ntap ui_help/btn_right\ntap " + menu + "btn_menu\nwait 1\ntap " + menu + "btn_settings\nwait 0.5\nscreen\n" +
 				"tap " + settings + "sound/check_sound\ntap " + settings + "music/check_music\ntap " + settings + "notification/check_notify\n" +
-				"tap " + settings + "vibration/check_notify\ntap " + settings + "language/btn_english\nwait 0.5\nscreen\ntap ui_msg_box/btn_verify\nwait 0.5\n" +
+				"tap " + settings + "vibration/check_notify\nwait 0.5\nscreen\n" +
 				"tap " + settings + "eventcode/btn_send_eventcode\nwait 0.5\nscreen\ntype " + code + " nothing\ntap " + settings + "eventcode/btn_send_eventcode\nscreen\nwait 0.5\nscreen\n" +
 				"tap ui_msg_box/btn_verify\nwait 0.5\ntype " + code + " FISH-104\ntap " + settings + "eventcode/btn_send_eventcode\nwait 1.5\nscreen\n" +
 				"tap ui_reward_fish/btn_close\nwait 0.5\ntap " + settings + "btn_help\nwait 0.5\nscreen\ntap ui_help/btn_right\nwait 0.5\ntap " + settings + "btn_close\nwait 0.5\nscreen\n" +
@@ -105,12 +105,11 @@ public class StationTests
 			// J27: the settings open with everything on.
 			Assert.Contains(settings + "sound/check_sound toggle:on", s[0]);
 			Assert.Contains(settings + "vibration/check_notify toggle:on", s[0]);
-			// J40 to J43 switch off; J45 answers that the language changes after a restart.
+			// J40 to J43 switch off.
 			Assert.Contains(settings + "sound/check_sound toggle:off", s[1]);
 			Assert.Contains(settings + "music/check_music toggle:off", s[1]);
 			Assert.Contains(settings + "notification/check_notify toggle:off", s[1]);
 			Assert.Contains(settings + "vibration/check_notify toggle:off", s[1]);
-			Assert.Contains("ui_msg_box/lbl_desc \"The language will change after a restart.\"", s[1]);
 			// J46: an empty code is not sent; an unknown one waits for the server (J112) and gets its error.
 			Assert.DoesNotContain("ui_msg_box/", s[2]);
 			Assert.DoesNotContain("ui_connecting", s[2]);
@@ -145,21 +144,26 @@ public class StationTests
 			Assert.DoesNotContain("KeyNotFoundException", File.ReadAllText(Path.Combine(data, "start-set1.log")));
 
 			// The settings are read back at the next start; an operator's stat points are then spent, reset and spent again.
+			// J09: an owned item costs no gold, so two bought ones still fit the 100 gold beside it.
 			server.Command("stat Dory 3");
+			server.Command("item Dory 1 1");
 			string stat = "ui_stat/", status = "ui_stat/status/", passive = "ui_stat/passive_list/";
-			s = Screens(GameRun.Start(server, data, "set1", "wait 6\ntap " + menu + "btn_menu\nwait 1\ntap " + menu + "btn_settings\nwait 0.5\nscreen\n" +
+			s = Screens(GameRun.Start(server, data, "set1", "wait 6\ntap " + items + "btn_0\ntap " + items + "btn_1\ntap " + items + "btn_2\ntap " + menu + "btn_menu\nwait 1\ntap " + menu + "btn_settings\nwait 0.5\nscreen\n" +
 				"tap " + settings + "btn_close\nwait 0.5\ntap " + menu + "btn_menu\nwait 1\ntap " + menu + "btn_stat\nwait 0.5\nscreen\n" +
 				"tap " + status + "speed/Sprite\nwait 0.2\nscreen\ntap " + status + "speed/Sprite\ntap " + status + "speed/btn_add\nwait 0.5\n" +
 				"tap " + passive + "scrollview/grid/passive_2\nwait 0.2\nscreen\ntap " + passive + "btn_passive_up\nwait 0.5\nscreen\n" +
 				"tap " + stat + "status_top/btn_reset_stat\nwait 0.5\ntap ui_msg_box/btn_ok\nwait 2\nscreen\n" +
 				"tap " + status + "agility/btn_add\nwait 0.5\ntap " + stat + "status_top/btn_reset_stat\nwait 0.3\nscreen\n" +
 				"tap " + status + "agility/btn_add\nwait 0.5\ntap " + status + "agility/btn_add\nwait 0.5\ntap " + status + "growth/btn_add\nwait 0.5\nscreen\n" +
-				"tap " + stat + "btn_ok\nwait 0.5\nscreen\n"));
-			Assert.Equal(9, s.Length);
+				"tap " + stat + "btn_ok\nwait 0.5\nscreen\ntap " + menu + "btn_menu\nwait 1\ntap " + menu + "btn_settings\nwait 0.5\n" +
+				"tap " + settings + "language/btn_english\nwait 0.5\nscreen\ntap ui_msg_box/btn_verify\nwait 1\nscreen\n"));
+			Assert.Equal(11, s.Length);
 			Assert.Contains(settings + "sound/check_sound toggle:off", s[0]);
 			Assert.Contains(settings + "music/check_music toggle:off", s[0]);
 			Assert.Contains(settings + "notification/check_notify toggle:off", s[0]);
 			Assert.Contains(settings + "vibration/check_notify toggle:off", s[0]);
+			Assert.Contains(items + "btn_0/lbl_itemcount \"1/99\"", s[0]);
+			Assert.Contains(items + "btn_2/spr_icon sprite:icon_item_quick\n", s[0]);
 			// J29: the stat screen, nothing spent yet, so nothing to reset.
 			Assert.Contains(stat + "status_top/lbl_left_point \"Points left: 3\"", s[1]);
 			Assert.Contains(stat + "status_top/btn_reset_stat sprite: [button off]", s[1]);
@@ -191,6 +195,10 @@ public class StationTests
 			Assert.Contains(status + "growth/btn_add sprite: [button off]", s[7]);
 			// J57: close.
 			Assert.DoesNotContain(stat, s[8]);
+			// J45: a new language is applied after its notice, by a restart from the intro.
+			Assert.Contains("ui_msg_box/lbl_desc \"The language will change after a restart.\"", s[9]);
+			Assert.Contains("ui_intro/", s[10]);
+			Assert.DoesNotContain(settings, s[10]);
 		}
 	}
 }
