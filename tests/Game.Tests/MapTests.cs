@@ -62,6 +62,8 @@ public class MapTests
 			Assert.DoesNotContain("ui_station/", screen);
 			Assert.DoesNotContain("ui_screen_fade/", screen);
 			Assert.True(Regex.Matches(screen, @"^npc_\d+\(Clone\) at", RegexOptions.Multiline).Count >= 5, screen);
+			// The hunt starts once an NPC swims into its range, which a loaded machine can take longer to see.
+			screen = game.Until(s => { float[] at = Live.At(s, "fish_201"); return at != null && (at[0] != 0f || at[1] != 0f); });
 			float[] start = Live.At(screen, "fish_201");
 			Assert.NotEqual(new[] { 0f, 0f }, start);
 			game.Type("wait 1");
