@@ -63,7 +63,7 @@ public class UILabel : UIWidget
 	// Readies the font settings for printing; nothing is printed here.
 	public void UpdateNGUIText() { }
 
-	// NUL characters have no glyph, so they show as nothing.
+	// The text as the start's screen prints it: in quotes, a line break as \n.
 	public override string ToString() { return "\"" + (text ?? "").Replace("\n", "\\n") + "\""; }
 }
 

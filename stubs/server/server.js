@@ -859,12 +859,12 @@ H.chat = (s, [type, text], a) => {
 
 // ---- operator console (stdin): gm TEXT | notice TITLE|TEXT | coupon CODE [FISH] | stat NICK N | item NICK INDEX N | grow NICK KG | reset ----
 readline.createInterface({ input: process.stdin }).on('line', line => {
-	const [cmd, ...rest] = line.trim().split(' '), text = rest.join(' ');
+	const [cmd, ...rest] = line.trim().split(' '), text = rest.join(' '), named = [...accounts.values()].find(x => x.nickname === rest[0]);
 	if (cmd === 'gm') for (const a of online()) send(a, 'gm_notice', [text, 1, G('GM_MSG_DURATION') || 5]);
 	else if (cmd === 'notice') [gameNotice.title, gameNotice.contents = ''] = text.split('|');
 	else if (cmd === 'coupon' && rest[0]) coupons.set(rest[0].toLowerCase().replace(/-/g, ''), { type: 3, fish: +rest[1] || 0, used: false });
-	else if (cmd === 'stat' && rest[1]) { const a = [...accounts.values()].find(x => x.nickname === rest[0]); if (a) addStat(a, +rest[1] || 0); }
-	else if (cmd === 'item' && rest[2]) { const a = [...accounts.values()].find(x => x.nickname === rest[0]); if (a) a.items[rest[1]] = (a.items[rest[1]] || 0) + (+rest[2] || 0); }
+	else if (cmd === 'stat' && rest[1]) { if (named) addStat(named, +rest[1] || 0); }
+	else if (cmd === 'item' && rest[2]) { if (named) named.items[rest[1]] = (named.items[rest[1]] || 0) + (+rest[2] || 0); }
 	else if (cmd === 'grow' && rest[1]) { // weight given in the map, as if eaten there
 		const a = online().find(x => x.nickname === rest[0] && x.room), w = +rest[1] || 0;
 		if (a) { gain(a, w); toRoom(a, 'inc_weight', [w, a.weight, a.sid]); afterGain(a); }
