@@ -771,9 +771,9 @@ public class Pawn
             buffEntities[affectType] = new BuffEntity();
         buffEntities[affectType].AddBuff(this, tblBuff, finishTime);
 
-        // On a remote pawn, affect type 9 clears the visible effects of all its buffs. Removing
+        // On a remote pawn, a stealth buff clears the visible effects of all its buffs. Removing
         // stealth later restores them.
-        if (!mine && tblBuff.affectType == 9)
+        if (!mine && tblBuff.affectType == (int)AffectType.Stealth)
         {
             foreach (var buffEntity in buffEntities.Values)
             {

@@ -1055,7 +1055,7 @@ public class PawnFsm : MnFsmBase
 		// dash check
 		ParameterBox parameterBox = owner.parameterBox;
 		// AffectType 8 marks a dash skill.
-		parameterBox.dash = ( tblSkill.AffectType == 8 );
+		parameterBox.dash = ( tblSkill.AffectType == (int)AffectType.Dash );
 		if( true == parameterBox.dash )
 		{
 			owner.aiMove.ClearMoveInfo();

@@ -206,7 +206,7 @@ public class PawnManager : TSingleton<PawnManager>
                 continue;
 			// Pawns with no spawn region, server pawns and disappearing pawns are not part of the
 			// local spawn quota.
-			if (pawn.spawnRegion == 0)
+			if (pawn.spawnRegion == SpawnRegion.None)
 				continue;
 			if( pawn.serverObject == true ) {
 				continue;

@@ -34,7 +34,7 @@ public class PawnUI : MonoBehaviour
 	/// </summary>
 	public bool dontSell
 	{
-		get { return (tblChar.openType == 2); }
+		get { return (tblChar.openType == (int)CharOpenType.DontSell); }
 	}
 
 	public Vector3 origScale

@@ -181,7 +181,7 @@ public class TutorialManager : TMnSingleton<TutorialManager>
 			break;
 
 		case QuestActionType.EnterBattle:
-			NetworkManager.Instance.Send_JoinMap(10);
+			NetworkManager.Instance.Send_JoinMap(Defines.mapTutorial);
 			break;
 		}
 	}
