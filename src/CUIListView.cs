@@ -49,7 +49,7 @@ public class CUIListView : MonoBehaviour
 	{
 		while (rows.Count < count)
 		{
-			GameObject row = Instantiate(m_Item) as GameObject;
+			GameObject row = Instantiate(m_Item);
 			// Rows are named by index so each can be found by path.
 			row.name = m_Item.name + rows.Count;
 			Util.AttachTo(m_ItemList, row);

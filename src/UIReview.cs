@@ -12,9 +12,9 @@ public class UIReview : MonoBehaviour
 		this.lblOk = Util.GetComponent<UILabel>(base.gameObject, "btn_ok/lbl_text");
 		this.lblCancel = Util.GetComponent<UILabel>(base.gameObject, "btn_cancel/lbl_text");
 		GameObject go = Util.FindGameObject(base.gameObject, "btn_ok");
-		UIEventListener.Get(go).onClick = new UIEventListener.VoidDelegate(this.OnOk);
+		UIEventListener.Get(go).onClick = OnOk;
 		go = Util.FindGameObject(base.gameObject, "btn_cancel");
-		UIEventListener.Get(go).onClick = new UIEventListener.VoidDelegate(this.OnCancel);
+		UIEventListener.Get(go).onClick = OnCancel;
 	}
 	private void Update()
 	{

@@ -102,7 +102,7 @@ public class UIStore : MonoBehaviour
         // cloned and appended to storeBtnList in the same order.
         for (int i = uiGrid.transform.childCount; i < storeList.Count; i++)
         {
-            GameObject clone = GameObject.Instantiate(item) as GameObject;
+            GameObject clone = GameObject.Instantiate(item);
             clone.name = string.Format("item_{0}", i);
 
             uiGrid.AddChild(clone.transform);
