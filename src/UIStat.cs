@@ -604,13 +604,13 @@ public class UIStat : MonoBehaviour
         if (centerItem == null)
             return;
 
-        UIPassiveInfo i = centerItem.info as UIPassiveInfo;
-        if (!AccountInfo.CanPassiveUp(i.tblPassive.Index))
+        UIPassiveInfo uip = centerItem.info as UIPassiveInfo;
+        if (!AccountInfo.CanPassiveUp(uip.tblPassive.Index))
         {
             return;
         }
 
-        TMnSingleton<NetworkManager>.Instance.Send_PassiveUp(i.tblPassive.Index);
+        TMnSingleton<NetworkManager>.Instance.Send_PassiveUp(uip.tblPassive.Index);
     }
 
     /// <summary>

@@ -475,9 +475,9 @@ public class UIStation : MonoBehaviour
 
 		// This is the weight shown in the confirmation. For example, a weekly best of 2000 at 50
 		// percent gives 1000, computed in float and then rounded by Convert.ToInt64.
-		long curWeight	= System.Convert.ToInt64( AccountInfo.pawnInfo.weightWeek * GlobalData.INC_INITIAL_WEIGHT_PERCENT * 0.01f );
+		long incWeight	= System.Convert.ToInt64( AccountInfo.pawnInfo.weightWeek * GlobalData.INC_INITIAL_WEIGHT_PERCENT * 0.01f );
 
-		string message	= string.Format( Tm.Text("T_UI_CHAR_SELECT_VERIFY_INITIAL_WEIGHT"), curWeight );
+		string message	= string.Format( Tm.Text("T_UI_CHAR_SELECT_VERIFY_INITIAL_WEIGHT"), incWeight );
 		UIManager.OkCancel( message, ()=>
 		{
 			TMnSingleton<NetworkManager>.Instance.Send_Revival( RevivalType.Half );
@@ -495,9 +495,9 @@ public class UIStation : MonoBehaviour
 
 		// This uses the same formula as the half option with the linear percent. For example, 2000
 		// at 80 percent gives 1600.
-		long	curWeight	= System.Convert.ToInt64( AccountInfo.pawnInfo.weightWeek * GlobalData.INC_LINEAR_WEIGHT_PERCENT * 0.01f );
+		long	incWeight	= System.Convert.ToInt64( AccountInfo.pawnInfo.weightWeek * GlobalData.INC_LINEAR_WEIGHT_PERCENT * 0.01f );
 
-		string	message		= string.Format( Tm.Text("T_UI_CHAR_SELECT_VERIFY_INITIAL_WEIGHT"), curWeight );
+		string	message		= string.Format( Tm.Text("T_UI_CHAR_SELECT_VERIFY_INITIAL_WEIGHT"), incWeight );
 		UIManager.OkCancel( message, ()=>
 		{
 			TMnSingleton<NetworkManager>.Instance.Send_Revival( RevivalType.Linear );
