@@ -48,30 +48,30 @@ public class ParameterBox {
 
 
 		// Update Run Speed ...
-		runSpeed = (float)tblChar.Speed;
+		runSpeed = tblChar.Speed;
 		// statSpeedPoint adds speed along a power curve; the total is then divided by the map
 		// magnification and floored at the growth table minimum.
-		runSpeed += Mathf.Pow((float)pi.statSpeedPoint, GlobalData.CONSTANT_SPEED1) * GlobalData.CONSTANT_SPEED2;
+		runSpeed += Mathf.Pow(pi.statSpeedPoint, GlobalData.CONSTANT_SPEED1) * GlobalData.CONSTANT_SPEED2;
 		runSpeed /= tblMap.Magnification;
-		runSpeed = Mathf.Max(runSpeed, (float)tblGrowth.MinSpeed);
+		runSpeed = Mathf.Max(runSpeed, tblGrowth.MinSpeed);
 
 		if (buffEntities.ContainsKey(AffectType.SpeedUp)) {
 			buffEntity = buffEntities[AffectType.SpeedUp];
 			if (buffEntity != null) {
-				runSpeed *= (1.0f + (float)buffEntity.tblBuff.Param1 * 0.01f);
+				runSpeed *= (1.0f + buffEntity.tblBuff.Param1 * 0.01f);
 			}
 		}
 
 		// The growth table cap for users is applied after SpeedUp but before SpeedDown, so slows
 		// can still bring speed below the cap.
 		if (user) {
-			runSpeed = Mathf.Min(runSpeed, (float)tblGrowth.MaxSpeed);
+			runSpeed = Mathf.Min(runSpeed, tblGrowth.MaxSpeed);
 		}
 
 		if (buffEntities.ContainsKey(AffectType.SpeedDown)) {
 			buffEntity = buffEntities[AffectType.SpeedDown];
 			if (buffEntity != null) {
-				runSpeed *= (1.0f - (float)buffEntity.tblBuff.Param1 * 0.01f);
+				runSpeed *= (1.0f - buffEntity.tblBuff.Param1 * 0.01f);
 			}
 		}
 
@@ -87,7 +87,7 @@ public class ParameterBox {
 
 
 		// Update Turning Speed ...
-		turningSpeed = (float)tblChar.TurningSpeed;
+		turningSpeed = tblChar.TurningSpeed;
 		// Agility bonus is divided by a weight term floored at 1, so heavier pawns gain less
 		// turning and the divisor never drops below 1.
 		turningSpeed += Mathf.Pow(pi.statAgilityPoint, GlobalData.CONSTANT_TURNING1) * GlobalData.CONSTANT_TURNING2 /
@@ -96,44 +96,44 @@ public class ParameterBox {
 		if (buffEntities.ContainsKey(AffectType.AgilityUp)) {
 			buffEntity = buffEntities[AffectType.AgilityUp];
 			if (buffEntity != null) {
-				turningSpeed *= (1.0f + (float)buffEntity.tblBuff.Param1 * 0.01f);
+				turningSpeed *= (1.0f + buffEntity.tblBuff.Param1 * 0.01f);
 			}
 		}
 
 		if (user) {
-			turningSpeed = Mathf.Min(turningSpeed, (float)tblGrowth.MaxTurning);
+			turningSpeed = Mathf.Min(turningSpeed, tblGrowth.MaxTurning);
 		}
 
 
 		// Update Rush Distance ...
-		rushDistance = (float)tblChar.RushDistance;
+		rushDistance = tblChar.RushDistance;
 		rushDistance += Mathf.Pow(pi.statAgilityPoint, GlobalData.CONSTANT_RUSH1) * GlobalData.CONSTANT_RUSH2;
 
 		if (user) {
-			rushDistance = Mathf.Min(rushDistance, (float)tblGrowth.MaxRush);
+			rushDistance = Mathf.Min(rushDistance, tblGrowth.MaxRush);
 		}
 
 
 		// Update Rush Interval Time ...
-		rushIntervalTime = (float)tblChar.RushInterval;
+		rushIntervalTime = tblChar.RushInterval;
 		// A passive value is subtracted in seconds; nothing here keeps the result from reaching
 		// zero or below.
 		rushIntervalTime -= owner.GetPassiveValue(Defines.passiveRushIntervalDec);
 
 
 		// Update Reward's Weight Calc Rate ...
-		rewardWeightRate = (float)tblChar.Growth * 0.01f;
+		rewardWeightRate = tblChar.Growth * 0.01f;
 		rewardWeightRate += Mathf.Pow(pi.statGrowthPoint, GlobalData.CONSTANT_GROWTH1) * GlobalData.CONSTANT_GROWTH2;
 
 		if (buffEntities.ContainsKey(AffectType.GrowthUp)) {
 			buffEntity = buffEntities[AffectType.GrowthUp];
 			if (buffEntity != null) {
-				rewardWeightRate *= (1.0f + (float)buffEntity.tblBuff.Param1 * 0.01f);
+				rewardWeightRate *= (1.0f + buffEntity.tblBuff.Param1 * 0.01f);
 			}
 		}
 
 		if (user) {
-			rewardWeightRate = Mathf.Min(rewardWeightRate, (float)tblGrowth.MaxGrowth * 0.01f);
+			rewardWeightRate = Mathf.Min(rewardWeightRate, tblGrowth.MaxGrowth * 0.01f);
 		}
 
 

@@ -38,7 +38,7 @@ public class TMnSingleton<T> : MonoBehaviour where T : MonoBehaviour
 
 		GameObject singleton = new GameObject();
 		singleton.name = typeof(T).ToString();
-		_instance = (T)singleton.AddComponent<T>();
+		_instance = singleton.AddComponent<T>();
 		DontDestroyOnLoad(singleton);
   
 		return _instance;

@@ -20,22 +20,19 @@ public partial class Util
   {
     System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
     Type type = asm.GetType(className);
-    object value = Activator.CreateInstance(type);
-    return value;
+    return Activator.CreateInstance(type);
   }
 
   public static object CreateInstance(string className, params object[] args)
   {
     System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
     Type type = asm.GetType(className);
-    object value = Activator.CreateInstance(type, args);
-    return value;
+    return Activator.CreateInstance(type, args);
   }
 
   public static object CreateInstance(Type type, params object[] args)
   {
-    object value = Activator.CreateInstance(type, args);
-    return value;
+    return Activator.CreateInstance(type, args);
   }
 
   public static string WhoCalledMe(int beforeStep = 1)
@@ -801,7 +798,7 @@ public partial class Util
 
     //Texture
     RenderTexture.active = rt;
-    resultTexture.ReadPixels(new Rect(0, 0, (float)width, (float)height), 0, 0, false);
+    resultTexture.ReadPixels(new Rect(0, 0, width, height), 0, 0, false);
     resultTexture.Apply();
 
     //camera
