@@ -272,19 +272,19 @@ public static class Defines {
 	/// Starts at minus mailReqInterval, so at time 0 the elapsed value is 0 - (-5) = 5, already one
 	/// full interval.
 	/// </summary>
-	public static float lastReqMail = -5f;
+	public static float lastReqMail = -mailReqInterval;
 	public const float mailReqInterval = 5f;
 	public const float friendRankingReqInterval = 120f;
 
 	/// <summary>
 	/// Same idea as lastReqMail, with 0 - (-10) = 10 matching changeGuildAccessInterval.
 	/// </summary>
-	public static float lastChangeGuildAccess = -10f;
+	public static float lastChangeGuildAccess = -changeGuildAccessInterval;
 	public const float changeGuildAccessInterval = 10f;
 	/// <summary>
 	/// Matches guildReqInterval the same way.
 	/// </summary>
-	public static float lastGuildReq = -10f;
+	public static float lastGuildReq = -guildReqInterval;
 	public const float guildReqInterval = 10f;
 
 	#endregion // Game Setting

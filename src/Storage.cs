@@ -263,7 +263,7 @@ public class Storage : TMnSingleton<Storage>
 			
 		case RscPathType.AssetBundle:		
 			string path = Util.MakePath(rscType.ToString(), rscName);
-			return Util.MakeFullPathName(Defines.pathRelease, path, "assetbundle");
+			return Util.MakeFullPathName(Defines.pathRelease, path, Defines.extAssetBundle);
 			
 		default:				
 			return Util.MakePath(new string[] { System.Enum.GetName(typeof(RscType),rscType), rscName });
