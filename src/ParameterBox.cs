@@ -77,8 +77,8 @@ public class ParameterBox {
 
 		// addRunSpeed is a percentage reduced by the slow-resistance passive percentage, e.g. 20
 		// with 25 resistance adds 15% of run speed.
-		float resist1 = this.addRunSpeed * (100f - owner.GetPassiveValue(Defines.passiveResistanceSlowSpeed)) * 0.01f;
-		runSpeed += runSpeed * resist1 * 0.01f;
+		float resistedAddRunSpeed = this.addRunSpeed * (100f - owner.GetPassiveValue(Defines.passiveResistanceSlowSpeed)) * 0.01f;
+		runSpeed += runSpeed * resistedAddRunSpeed * 0.01f;
 		
 		// Dash overrides every other speed factor.
 		if (dash) {

@@ -40,7 +40,7 @@ public class TableReaderRewardByWeight : TableReader {
 	/// Returns the first bound at or above stat, or the largest one past the end. With bounds 10,
 	/// 20, 30, stat 15 gives 20 and 40 gives 30. Returns -1 for other weight types or no bounds.
 	/// </summary>
-	public int FindStatBoundsIndex(WeightType weightType, int stat)
+	public int FindStatBound(WeightType weightType, int stat)
 	{
 		List<int> targetStatList = null;
 		if (weightType == WeightType.EarnWeight) {
@@ -64,12 +64,12 @@ public class TableReaderRewardByWeight : TableReader {
 
 	public TableRewardByWeight GetTable(WeightType weightType, int stat, float weight)
 	{
-		int lowestStatIndex = FindStatBoundsIndex (weightType, stat);
-		if(lowestStatIndex <  0)
+		int statBound = FindStatBound (weightType, stat);
+		if(statBound <  0)
 			return null;
 
 		// The stat bound is used as the group key.
-		List<TableRewardByWeight> list = multiHash [lowestStatIndex];
+		List<TableRewardByWeight> list = multiHash [statBound];
 		if (list == null) {
 			return null;
 		}

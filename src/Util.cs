@@ -76,9 +76,9 @@ public partial class Util
 
   static public string RemovePath(string fullPathName, string removeParentPath)
   {
-    string temp = fullPathName.Replace("\\", "/");
-    string temp2 = removeParentPath.Replace("\\", "/");
-    return temp.Replace(temp2, string.Empty);
+    string path = fullPathName.Replace("\\", "/");
+    string parentPath = removeParentPath.Replace("\\", "/");
+    return path.Replace(parentPath, string.Empty);
   }
 
   static private readonly char[] _trimOfUri = new char[] { '\\', '/' };
@@ -1118,18 +1118,18 @@ public partial class Util
     string time;
     // Only the largest nonzero component is shown, so 1 day 5 hours reads as days. A negative
     // span, when chatInfo.date is ahead of the server clock, falls through to the seconds text.
-    TimeSpan remainTime = AccountInfo.ServerNow - chatInfo.date;
-    if (remainTime.Days > 0)
+    TimeSpan elapsedTime = AccountInfo.ServerNow - chatInfo.date;
+    if (elapsedTime.Days > 0)
     {
-      time = string.Format(Tm.Text("T_CHAT_BEFORE_DAYS"), remainTime.Days);
+      time = string.Format(Tm.Text("T_CHAT_BEFORE_DAYS"), elapsedTime.Days);
     }
-    else if (remainTime.Hours > 0)
+    else if (elapsedTime.Hours > 0)
     {
-      time = string.Format(Tm.Text("T_CHAT_BEFORE_HOURS"), remainTime.Hours);
+      time = string.Format(Tm.Text("T_CHAT_BEFORE_HOURS"), elapsedTime.Hours);
     }
-    else if (remainTime.Minutes > 0)
+    else if (elapsedTime.Minutes > 0)
     {
-      time = string.Format(Tm.Text("T_CHAT_BEFORE_MINS"), remainTime.Minutes);
+      time = string.Format(Tm.Text("T_CHAT_BEFORE_MINS"), elapsedTime.Minutes);
     }
     else
     {
