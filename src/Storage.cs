@@ -409,7 +409,7 @@ public class Storage : TMnSingleton<Storage>
 	}
 	
 	// 리소스 맵핑 정리
-	private static Data Push(string filename, string pathFilename, string fullPathName, Object rscObject, AssetBundle assetBundle)
+	private static Data Push(string rscName, string pathFilename, string fullPathName, Object rscObject, AssetBundle assetBundle)
 	{
 		Data data = null;
 		// An existing entry wins; a second load of the same key keeps the first object.
@@ -419,7 +419,7 @@ public class Storage : TMnSingleton<Storage>
 		}
 		else
 		{
-			data = new Data(filename, pathFilename, fullPathName, rscObject, assetBundle);
+			data = new Data(rscName, pathFilename, fullPathName, rscObject, assetBundle);
 			datas.Add(pathFilename, data);
 		}
 		return data;
