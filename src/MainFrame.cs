@@ -147,7 +147,7 @@ public class MainFrame : TMnSingleton<MainFrame>
 		{
 			// Reacts only while connected, after the text table is loaded (Tm.Text needs it) and
 			// once a server ID exists. Until then the flag stays set.
-			if (cheater && NetworkManager.Instance.IsConnected(1) && TableManager.completedLoadText 
+			if (cheater && NetworkManager.Instance.IsConnected(ServerType.Game) && TableManager.completedLoadText 
 				&& !string.IsNullOrEmpty(AccountInfo.serverID))
 			{
 				NetworkManager.Instance.Send_Ping3();

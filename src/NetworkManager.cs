@@ -16,7 +16,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
     public bool disconnectReservedFront { get; set; }
     public bool disconnectReservedGame { get; set; }
 
-    protected BestHTTP.SocketIO.SocketManager[] managers = new BestHTTP.SocketIO.SocketManager[2];
+    protected BestHTTP.SocketIO.SocketManager[] managers = new BestHTTP.SocketIO.SocketManager[ServerType.MaxCount];
     private System.DateTime pingStartTime;
 
     protected override void Awake()
@@ -49,12 +49,12 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
     public void ConnectFront()
     {
-        Connect((int)ServerType.Front, Defines.host, Defines.port, errorFrontCount);
+        Connect(ServerType.Front, Defines.host, Defines.port, errorFrontCount);
     }
 
     public void ConnectGame()
     {
-        Connect((int)ServerType.Game, gameServerHost, gameServerPort, errorGameCount);
+        Connect(ServerType.Game, gameServerHost, gameServerPort, errorGameCount);
     }
 
     public void Connect(int serverType, string host, int port, int triedCount)
@@ -255,7 +255,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
     private void RegistFrontServer()
     {
-        BestHTTP.SocketIO.SocketManager manager = managers[(int)ServerType.Front];
+        BestHTTP.SocketIO.SocketManager manager = managers[ServerType.Front];
 
         manager.Socket.On(BestHTTP.SocketIO.SocketIOEventTypes.Connect, this.OnFrontConnect);
         manager.Socket.On(BestHTTP.SocketIO.SocketIOEventTypes.Error, this.OnFrontError);
@@ -271,13 +271,13 @@ public class NetworkManager : TMnSingleton<NetworkManager>
     public void OnFrontError(BestHTTP.SocketIO.Socket socket, BestHTTP.SocketIO.Packet packet, params object[] args)
     {
         BestHTTP.SocketIO.Error error = args[0] as BestHTTP.SocketIO.Error;
-        if (managers[(int)ServerType.Front].State == BestHTTP.SocketIO.SocketManager.States.Opening)
+        if (managers[ServerType.Front].State == BestHTTP.SocketIO.SocketManager.States.Opening)
         {
             errorFrontCount++;
             if (errorFrontCount >= 3)
             {
                 errorFrontCount = 0;
-                Close((int)ServerType.Front);
+                Close(ServerType.Front);
 
                 EndBlock();
                 UIManager.Verify(Tm.Text("T_UI_CONNEC_SERVER_ERROR_FRONT"), () => {
@@ -306,7 +306,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
         if (ToInt32(data["result"]) != NetResultCode.R_1__PROCESS_SUCCESS)
         {
-            Close((int)ServerType.Front);
+            Close(ServerType.Front);
 
             EndBlock();
             string message = Tm.Text("T_UI_UNDER_MAINTENANCE");
@@ -330,18 +330,18 @@ public class NetworkManager : TMnSingleton<NetworkManager>
         gameServerHost = (string)serverInfo["host"];
         gameServerPort = ToInt32(serverInfo["port"]);
 
-        Close((int)ServerType.Front);
+        Close(ServerType.Front);
         disconnectReservedFront = true;
         ConnectGame();
     }
 
     private void Regist(int serverType)
     {
-        if (serverType == (int)ServerType.Front)
+        if (serverType == ServerType.Front)
         {
             RegistFrontServer();
         }
-        else if (serverType == (int)ServerType.Game)
+        else if (serverType == ServerType.Game)
         {
             RegistGameServer();
         }
@@ -349,7 +349,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
     private void RegistGameServer()
     {
-        BestHTTP.SocketIO.SocketManager manager = managers[(int)ServerType.Game];
+        BestHTTP.SocketIO.SocketManager manager = managers[ServerType.Game];
 
         manager.Socket.On(BestHTTP.SocketIO.SocketIOEventTypes.Connect, this.OnGameConnect);
         manager.Socket.On(BestHTTP.SocketIO.SocketIOEventTypes.Error, this.OnGameError);
@@ -457,14 +457,14 @@ public class NetworkManager : TMnSingleton<NetworkManager>
     public void OnGameError(BestHTTP.SocketIO.Socket socket, BestHTTP.SocketIO.Packet packet, params object[] args)
     {
         BestHTTP.SocketIO.Error error = args[0] as BestHTTP.SocketIO.Error;
-        if (managers[(int)ServerType.Game].State == BestHTTP.SocketIO.SocketManager.States.Opening)
+        if (managers[ServerType.Game].State == BestHTTP.SocketIO.SocketManager.States.Opening)
         {
             errorGameCount++;
             if (errorGameCount >= 3)
             {
                 errorGameCount = 0;
 
-                Close((int)ServerType.Game);
+                Close(ServerType.Game);
 
                 EndBlock();
                 AccountInfo.invadeType = BattleType.Peace;
@@ -489,7 +489,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
         if (disconnectReservedGame == false)
         {
-            Close((int)ServerType.Game);
+            Close(ServerType.Game);
 
             UIManager.Verify(Tm.Text("T_UI_DISCONNECTED"), TMnSingleton<SceneManager>.Instance.GoToFirstScene);
         }
@@ -517,7 +517,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
         if (serverVersion > Defines.serverVersion)
         {
             disconnectReservedGame = true;
-            Close((int)ServerType.Game);
+            Close(ServerType.Game);
             UIManager.Verify(Tm.Text("T_UI_SHOULD_UPDATE_IN_MARKET"), () => {
                 TMnSingleton<MainFrame>.Instance.OnExit();
             });
@@ -535,7 +535,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
     private void GotoMarketForUpdate()
     {
         TMnSingleton<NetworkManager>.Instance.disconnectReservedGame = true;
-        TMnSingleton<NetworkManager>.Instance.Close((int)ServerType.Game);
+        TMnSingleton<NetworkManager>.Instance.Close(ServerType.Game);
         TMnSingleton<SceneManager>.Instance.GoToFirstScene();
         Application.OpenURL(Defines.marketUrl);
     }
@@ -586,7 +586,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
             {
                 // 카카오는 미리 유저를 만들지 못한다.
                 TMnSingleton<NetworkManager>.Instance.disconnectReservedGame = true;
-                TMnSingleton<NetworkManager>.Instance.Close((int)ServerType.Game);
+                TMnSingleton<NetworkManager>.Instance.Close(ServerType.Game);
 
                 SceneLobby lobbyScene = TMnSingleton<SceneManager>.Instance.current as SceneLobby;
                 lobbyScene.currentState = SceneLobbyState.CreateAccount;
@@ -2993,14 +2993,14 @@ public class NetworkManager : TMnSingleton<NetworkManager>
                 data = CryptoNet.encrypt(data, Defines.cipherKey, Defines.cipherIV);
             }
 
-            Send((int)ServerType.Game, eventName, data);
+            Send(ServerType.Game, eventName, data);
         }
         else
         {
-            Send((int)ServerType.Game, eventName);
+            Send(ServerType.Game, eventName);
         }
         
-        if (block && IsConnected((int)ServerType.Game))
+        if (block && IsConnected(ServerType.Game))
         {
             BeginBlock();
         }

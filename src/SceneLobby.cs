@@ -59,7 +59,7 @@ public class SceneLobby : SceneBase
 	private IEnumerator ConnectFront_Enter()
 	{
 		// Connects only when connection 0 is not already open, so a returning player reuses it.
-		if (!TMnSingleton<NetworkManager>.Instance.IsConnected(0)) TMnSingleton<NetworkManager>.Instance.ConnectFront();
+		if (!TMnSingleton<NetworkManager>.Instance.IsConnected(ServerType.Front)) TMnSingleton<NetworkManager>.Instance.ConnectFront();
 		yield break;
 	}
 
