@@ -283,14 +283,14 @@ public static class AccountInfo
 			return false;
 		
 		// ConsumeType 1 spends stat points and 2 spends gold; any other type is treated as free.
-		if(tablePassive.ConsumeType == 1)
+		if(tablePassive.ConsumeType == (int)ConsumeType.Point)
 		{
 			// UseCounts is indexed by the next level, so it needs at least MaxLevel + 1 entries;
 			// level 2 of 5 reads UseCounts[3].
 			if(pawnInfo.statLeftPoint < tablePassive.UseCounts[passiveLevel + 1])
 				return false;
 		}
-		else if(tablePassive.ConsumeType == 2)
+		else if(tablePassive.ConsumeType == (int)ConsumeType.Gold)
 		{
 			if(gold < tablePassive.UseCounts[passiveLevel + 1])
 				return false;

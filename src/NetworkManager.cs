@@ -1283,7 +1283,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
         }
 
         pawnInfo.statLeftPoint = leftPoint;
-        if (result == 1)
+        if (result == NetResultCode.R_1__PROCESS_SUCCESS)
         {
             // 투자 성공
             switch (statType)
@@ -1372,7 +1372,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
                 continue;
             }
 
-            if (tblPassive.ConsumeType == 2)
+            if (tblPassive.ConsumeType == (int)ConsumeType.Gold)
             {
                 continue;
             }
@@ -1666,11 +1666,11 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
         if (isMine)
         {
-            if (consumerType == 1)
+            if (consumerType == (int)ConsumeType.Point)
             {
                 AccountInfo.pawnInfo.statLeftPoint = remain;
             }
-            else if (consumerType == 2)
+            else if (consumerType == (int)ConsumeType.Gold)
             {
                 AccountInfo.gold = remain;
                 DCCoin.lost(Defines.logGoldLost_BuyPassive, Defines.logCoinType, newGold, AccountInfo.gold);
