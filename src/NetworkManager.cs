@@ -213,7 +213,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
     }
 
     // 에러코드 처리 관련
-    private bool IsResultSuccess(int result, string deaultErrorMsgKey = "", bool showMessage = true)
+    private bool IsResultSuccess(int result, string defaultErrorMsgKey = "", bool showMessage = true)
     {
         if (result == NetResultCode.R_1__PROCESS_SUCCESS)
         {
@@ -234,7 +234,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
             if (string.IsNullOrEmpty(message))
             {
-                message = deaultErrorMsgKey;
+                message = defaultErrorMsgKey;
             }
 
             if (!string.IsNullOrEmpty(message))
@@ -1472,14 +1472,14 @@ public class NetworkManager : TMnSingleton<NetworkManager>
             AccountInfo.playerFishes.Add(buyIndex);
         }
 
-        int newGold = AccountInfo.gold - ToInt32(data[3]);
+        int usedGold = AccountInfo.gold - ToInt32(data[3]);
 
         AccountInfo.gold = ToInt32(data[3]);
         int order = ToInt32(data[4]);
         AccountInfo.pawnInfo.statTotal = ToInt32(data[5]);
         AccountInfo.pawnInfo.statLeftPoint = ToInt32(data[6]);
 
-        DCCoin.lost(Defines.logGoldLost_PickFish, Defines.logCoinType, newGold, AccountInfo.gold);
+        DCCoin.lost(Defines.logGoldLost_PickFish, Defines.logCoinType, usedGold, AccountInfo.gold);
 
         // 진화가 성공하면
         int evoFishIndex = ToInt32(data[7]);
@@ -1516,28 +1516,28 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
         int itemIndex = ToInt32(data[1]);
         int remainCount = ToInt32(data[2]);
-        int newGold = ToInt32(data[3]);
+        int usedGold = ToInt32(data[3]);
 
         AccountInfo.gold = ToInt32(data[4]);
         AccountInfo.DecItemCount(itemIndex, remainCount);
 
-        if (newGold > 0)
+        if (usedGold > 0)
         {
             if (itemIndex == Defines.itemInsight)
             {
-                DCCoin.lost(Defines.logGoldLost_Insignt, Defines.logCoinType, newGold, AccountInfo.gold);
+                DCCoin.lost(Defines.logGoldLost_Insignt, Defines.logCoinType, usedGold, AccountInfo.gold);
             }
             else if (itemIndex == Defines.itemUltraSonic)
             {
-                DCCoin.lost(Defines.logGoldLost_Supersonic, Defines.logCoinType, newGold, AccountInfo.gold);
+                DCCoin.lost(Defines.logGoldLost_Supersonic, Defines.logCoinType, usedGold, AccountInfo.gold);
             }
             else if (itemIndex == Defines.itemSpeedySkill)
             {
-                DCCoin.lost(Defines.logGoldLost_RapidSkill, Defines.logCoinType, newGold, AccountInfo.gold);
+                DCCoin.lost(Defines.logGoldLost_RapidSkill, Defines.logCoinType, usedGold, AccountInfo.gold);
             }
             else if (itemIndex == Defines.itemAutoShield)
             {
-                DCCoin.lost(Defines.logGoldLost_AutoShield, Defines.logCoinType, newGold, AccountInfo.gold);
+                DCCoin.lost(Defines.logGoldLost_AutoShield, Defines.logCoinType, usedGold, AccountInfo.gold);
             }
         }
     }
@@ -1554,7 +1554,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
         string uniqueID = (data[1] as string);
         int skillIndex = ToInt32(data[2]);
-        int newGold = ToInt32(data[3]);
+        int usedGold = ToInt32(data[3]);
 
         Vector3 pos = ToVector3From2(data[4]);
         Quaternion rot = Util.GetQuaternion(data[5]);
@@ -1579,10 +1579,10 @@ public class NetworkManager : TMnSingleton<NetworkManager>
 
         if (pawn == TSingleton<PawnManager>.Instance.player)
         {
-            AccountInfo.gold -= newGold;
-            if (newGold > 0 && skillIndex == Defines.skillShield)
+            AccountInfo.gold -= usedGold;
+            if (usedGold > 0 && skillIndex == Defines.skillShield)
             {
-                DCCoin.lost(Defines.logGoldLost_Shiled, Defines.logCoinType, newGold, AccountInfo.gold);
+                DCCoin.lost(Defines.logGoldLost_Shiled, Defines.logCoinType, usedGold, AccountInfo.gold);
             }
         }
     }
@@ -1646,7 +1646,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
         int newPoint = ToInt32(data[3]);
         int consumerType = ToInt32(data[4]);
         int remain = ToInt32(data[5]);
-        int newGold = ToInt32(data[6]);
+        int usedGold = ToInt32(data[6]);
 
         Pawn pawn = TSingleton<PawnManager>.Instance.FindByServerID(uniqueID);
         PawnInfo pawnInfo = (pawn != null) ? pawn.pawnInfo : null;
@@ -1673,7 +1673,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
             else if (consumerType == (int)ConsumeType.Gold)
             {
                 AccountInfo.gold = remain;
-                DCCoin.lost(Defines.logGoldLost_BuyPassive, Defines.logCoinType, newGold, AccountInfo.gold);
+                DCCoin.lost(Defines.logGoldLost_BuyPassive, Defines.logCoinType, usedGold, AccountInfo.gold);
             }
 
             AccountInfo.pawnInfo.passives[passiveIndex] = newPoint;
@@ -2370,15 +2370,15 @@ public class NetworkManager : TMnSingleton<NetworkManager>
             {
                 for (int i = 0; i < rankings.Count; ++i)
                 {
-                    Dictionary<string, object> data2 = rankings[i] as Dictionary<string, object>;
+                    Dictionary<string, object> rankingRow = rankings[i] as Dictionary<string, object>;
                     FriendRankingInfo info = new FriendRankingInfo();
-                    info.uniqueID = ToString(data2["id"]);
-                    info.nickname = ToString(data2["nick"]);
-                    string kakaoID = ToString(data2["kakaoID"]);
-                    info.weight = ToInt64(data2["weight"]);
-                    info.weightStack = ToInt64(data2["weightStack"]);
-                    info.charTableIndex = ToInt32(data2["fish"]);
-                    info.login = ToBoolean(data2["login"]);
+                    info.uniqueID = ToString(rankingRow["id"]);
+                    info.nickname = ToString(rankingRow["nick"]);
+                    string kakaoID = ToString(rankingRow["kakaoID"]);
+                    info.weight = ToInt64(rankingRow["weight"]);
+                    info.weightStack = ToInt64(rankingRow["weightStack"]);
+                    info.charTableIndex = ToInt32(rankingRow["fish"]);
+                    info.login = ToBoolean(rankingRow["login"]);
 
                     info.friendInfo = AccountInfo.friendRankingsTmp[kakaoID];
 
@@ -2464,7 +2464,7 @@ public class NetworkManager : TMnSingleton<NetworkManager>
         int result = ToInt32(data[0]);
         if (result == NetResultCode.R_1__PROCESS_SUCCESS)
         {
-            CouponType coutponType = (CouponType)ToInt32(data[1]);
+            CouponType couponType = (CouponType)ToInt32(data[1]);
             int fishIndex = ToInt32(data[2]);
             AccountInfo.gold = ToInt32(data[3]);
             int usedGold = ToInt32(data[4]);
