@@ -318,7 +318,7 @@ public static class AccountInfo
 			return 0f;
 		
 		// The effect grows linearly with level: an Increase of 2.5 at level 4 gives 10.
-		return (float)(tablePassive.Increase * passiveLevel);
+		return tablePassive.Increase * passiveLevel;
 	}
 	
 	public static long GetDefaultWeight()
@@ -868,7 +868,7 @@ public class GuildInfo
 		{
 			GuildMember member = members.Find(obj => obj.uid == AccountInfo.uniqueID);
 			// A player who is not in the member list gets auth value 0.
-			return (GuildAuthType)((member == null) ? 0 : member.auth);
+			return (member == null) ? 0 : member.auth;
 		}
 	}
 	

@@ -91,8 +91,7 @@ public class EncryptPlayerPrefs
             return null;
         }
 
-        string decryptKey = Encryption.Decrypt(encryptValue);
-        return decryptKey;
+        return Encryption.Decrypt(encryptValue);
     }
  
     public static float GetFloat(string key, float defaultValue = 0.0f)
