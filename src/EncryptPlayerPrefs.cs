@@ -10,9 +10,9 @@ public class EncryptPlayerPrefs
  
     public static void SetData<T>(string key, T value)
     {
-        string encyrptKey = Encryption.Encrypt(key);
+        string encryptKey = Encryption.Encrypt(key);
 
-        if (encyrptKey == null || encyrptKey.Length <= 0)
+        if (encryptKey == null || encryptKey.Length <= 0)
         {
             return;
         }
@@ -24,7 +24,7 @@ public class EncryptPlayerPrefs
             return;
         }
 
-        PlayerPrefs.SetString(encyrptKey, encryptValue);
+        PlayerPrefs.SetString(encryptKey, encryptValue);
     }
  
     public static void SetData(string key, float value)
