@@ -528,7 +528,7 @@ public class UIGameMain : MonoBehaviour
         // toggles the chat input instead.
         if (TMnSingleton<SceneManager>.Instance.current.GetType() == typeof(SceneLobby))
         {
-            if (Time.time - Defines.lastGuildReq < 10f)
+            if (Time.time - Defines.lastGuildReq < Defines.guildReqInterval)
             {
                 if (string.IsNullOrEmpty(AccountInfo.guildInfo.gid))
                     UIManager.RefreshGuildUI(UIGuild.TabType.List);
@@ -601,7 +601,7 @@ public class UIGameMain : MonoBehaviour
     {
         // The revenge list is requested at most once per 5 s. Inside that window the already
         // loaded record screen is shown.
-        if (Time.time - lastReqRevenge < 5f)
+        if (Time.time - lastReqRevenge < Defines.revengeReqInterval)
         {
             UIManager.Instance.record.Show();
         }
@@ -643,8 +643,8 @@ public class UIGameMain : MonoBehaviour
     /// starts at 0.
     /// </summary>
     float lastReqRankTime = -3;
-    float lastReqRevenge = -5;
-    public float lastReqFriendRanking = -120;
+    float lastReqRevenge = -Defines.revengeReqInterval;
+    public float lastReqFriendRanking = -Defines.friendRankingReqInterval;
 
     public void OpenFriendRanking()
     {
@@ -780,7 +780,7 @@ public class UIGameMain : MonoBehaviour
             return;
         }
 
-        if (Time.time - lastReqRankTime < 3f)
+        if (Time.time - lastReqRankTime < Defines.rankReqIntervalWeight)
             UIManager.Instance.weightRank.Show();
         else
         {

@@ -998,9 +998,9 @@ public class UIGuild : MonoBehaviour {
                 // Access changes are throttled to one per 10 seconds, measured with Time.time
                 // against Defines.lastChangeGuildAccess. For example, a change at 100.0s blocks
                 // any further change until 110.0s.
-                if ((Time.time - Defines.lastChangeGuildAccess) < 10.0f)
+                if ((Time.time - Defines.lastChangeGuildAccess) < Defines.changeGuildAccessInterval)
                 {
-                    string ment = string.Format(Tm.Text("T_UI_GUILD_MSG_CHANGE_GUILDACCESS_INV"), 10.0f);
+                    string ment = string.Format(Tm.Text("T_UI_GUILD_MSG_CHANGE_GUILDACCESS_INV"), Defines.changeGuildAccessInterval);
                     UIManager.Verify(ment, null, false);
 
                     // Refresh puts both toggles back to the stored access. That fires onChange

@@ -108,7 +108,7 @@ public class UIRecord : MonoBehaviour
 	/// </summary>
 	private void OnMail(GameObject go)
 	{
-		if (Time.time - Defines.lastReqMail < 5f)
+		if (Time.time - Defines.lastReqMail < Defines.mailReqInterval)
 		{
 			this.RefreshUI(UIRecord.RecordTabType.Mail);
 		}
