@@ -392,7 +392,7 @@ public class UIGameMain : MonoBehaviour
                 skillButtons[Defines.skillNest].SetActiveButton(false);
                 skillButtons[Defines.skillShield].SetActiveButton(false);
                 skillButtons[Defines.skillPortal].SetActiveButton(true);
-                skillButtons[Defines.skillPortal].SetIcon("Icon_Skill_potal");
+                skillButtons[Defines.skillPortal].SetIcon(Defines.sprPortal);
                 if (tblChar.NaturalSkill1 > 0)
                     skillButtons[tblChar.NaturalSkill1].SetActiveButton(false);
 
@@ -408,7 +408,7 @@ public class UIGameMain : MonoBehaviour
                 skillButtons[Defines.skillNest].SetActiveButton(true);
                 skillButtons[Defines.skillShield].SetActiveButton(true);
                 skillButtons[Defines.skillPortal].SetActiveButton(false);
-                skillButtons[Defines.skillNest].SetIcon("Icon_Skill_potal");
+                skillButtons[Defines.skillNest].SetIcon(Defines.sprPortal);
                 if (tblChar.NaturalSkill1 > 0)
                     skillButtons[tblChar.NaturalSkill1].SetActiveButton(true);
 
@@ -424,7 +424,7 @@ public class UIGameMain : MonoBehaviour
                 skillButtons[Defines.skillNest].SetActiveButton(true);
                 skillButtons[Defines.skillShield].SetActiveButton(true);
                 skillButtons[Defines.skillPortal].SetActiveButton(false);
-                skillButtons[Defines.skillNest].SetIcon("Icon_Skill_Exit");
+                skillButtons[Defines.skillNest].SetIcon(Defines.sprNest);
                 if (tblChar.NaturalSkill1 > 0)
                     skillButtons[tblChar.NaturalSkill1].SetActiveButton(true);
 
@@ -1114,15 +1114,15 @@ public class UIGameMain : MonoBehaviour
         }
         if (tblRewardNext.rewardType == RewardType.Stat)
         {
-            sprRewardItem.spriteName = "Icon_Grow_C";
+            sprRewardItem.spriteName = Defines.sprStat;
         }
         else if(tblRewardNext.rewardType == RewardType.Gold)
         {
-            sprRewardItem.spriteName = "Icon_Gold";
+            sprRewardItem.spriteName = Defines.sprGold;
         }
         else if (tblRewardNext.rewardType == RewardType.Egg)
         {
-            sprRewardItem.spriteName = "Icon_Help";
+            sprRewardItem.spriteName = Defines.sprEgg;
         }
         if (TableManager.CanUseTutorial(TutKind.WeightRanking, AccountInfo.pawnInfo.weight) == true)
             LocalInfo.doneTooltipWeightRanking = true;

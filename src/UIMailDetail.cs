@@ -144,12 +144,12 @@ public class UIMailDetail : MonoBehaviour
 				switch (info.rewards[i].type)
 				{
 					case RewardType.Stat:
-						ui.sprIcon.spriteName = "Icon_Grow_C";
+						ui.sprIcon.spriteName = Defines.sprStat;
 						ui.lblCount.text = string.Format("X{0}", info.rewards[i].value);
 						break;
 					
 					case RewardType.Gold:
-						ui.sprIcon.spriteName = "Icon_Gold";
+						ui.sprIcon.spriteName = Defines.sprGold;
 						ui.lblCount.text = string.Format("X{0}", info.rewards[i].value);
 						break;
 					
