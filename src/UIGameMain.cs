@@ -1101,15 +1101,15 @@ public class UIGameMain : MonoBehaviour
         {
             // t passes 1 after 0.5 s, and Mathf.Lerp clamps it, so curWeight lands exactly on
             // weight and the loop ends. At 0.25 s, t is 0.5, halfway between the two values.
-            float t = (float)((Time.time - startTime) / duration);
-            curWeight = (long)Convert.ToInt64(Mathf.Lerp(startWeight, weight, t));
+            float t = (Time.time - startTime) / duration;
+            curWeight = Convert.ToInt64(Mathf.Lerp(startWeight, weight, t));
 
             int unit = 0;
             float result = 0f;
             Util.GetWeightUnit((long)curWeight, ref unit, ref result);
             sprWeight.spriteName = Defines.sprWeights[unit];
             lblWeight.text = string.Format("{0:0.00}", result);
-            sprRewardGuage.fillAmount = (float)curWeight / tblRewardNext.boundWeight;
+            sprRewardGuage.fillAmount = curWeight / tblRewardNext.boundWeight;
             yield return null;
         }
         if (tblRewardNext.rewardType == RewardType.Stat)
@@ -1156,9 +1156,9 @@ public class UIGameMain : MonoBehaviour
         float startTime = Time.time;
         while (curGold != gold)
         {
-            float t = (float)((Time.time - startTime) / duration);
+            float t = (Time.time - startTime) / duration;
             // Convert.ToInt32 rounds to the nearest integer, with halves going to the even value.
-            curGold = Convert.ToInt32(Mathf.Lerp(startGold, (float)gold, t));
+            curGold = Convert.ToInt32(Mathf.Lerp(startGold, gold, t));
             lblGold.text = string.Format(Tm.Text("T_UI_MAIN_GOLD"), curGold);
             yield return null;
         }
