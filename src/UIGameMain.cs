@@ -700,19 +700,19 @@ public class UIGameMain : MonoBehaviour
         NGUITools.DestroyChildren(tableChat.transform);
 
         List<ChatInfo> chatInfos = AccountInfo.guildChat.chatInfos;
-        List<ChatInfo> removeList = null;
+        List<ChatInfo> recentChats = null;
         if (chatInfos.Count <= 0)
             return;
         if (chatInfos.Count >= 2)
-            removeList = chatInfos.GetRange(chatInfos.Count - 2, 2);
+            recentChats = chatInfos.GetRange(chatInfos.Count - 2, 2);
         else
-            removeList = chatInfos.GetRange(chatInfos.Count - 1, 1);
+            recentChats = chatInfos.GetRange(chatInfos.Count - 1, 1);
         ChatInfo chatInfo = null;
         GameObject newObj = null;
         int num = 0;
-        for (int i = 0; i < removeList.Count; ++i)
+        for (int i = 0; i < recentChats.Count; ++i)
         {
-            chatInfo = removeList[i];
+            chatInfo = recentChats[i];
             if ((AccountInfo.ServerNow - chatInfo.date).TotalMinutes > 1)
                 continue;
             newObj = GameObject.Instantiate(goChatItem) as GameObject;
@@ -1257,10 +1257,10 @@ public class UIGameMain : MonoBehaviour
 
             // The tutorial applies the buff on the client for the table duration instead of
             // sending a request.
-            DateTime abuseTime = AccountInfo.ServerNow;
+            DateTime buffEndTime = AccountInfo.ServerNow;
             TableBuff tbl = TableManager.GetTableBuff(uiButton.tblSkill.Buff);
-            abuseTime = abuseTime.AddSeconds(tbl.Duration);
-            player.AddBuff(uiButton.tblSkill.Buff, abuseTime);
+            buffEndTime = buffEndTime.AddSeconds(tbl.Duration);
+            player.AddBuff(uiButton.tblSkill.Buff, buffEndTime);
             if (TutorialManager.Instance.Check(QuestCompleteCond.UseSkill))
             {
                 TutorialManager.Instance.SetNext();
@@ -1350,16 +1350,16 @@ public class UIGameMain : MonoBehaviour
         {
             TutorialManager.Instance.SetNext();
 
-            DateTime abuseTime = AccountInfo.ServerNow;
+            DateTime buffEndTime = AccountInfo.ServerNow;
             if (uiButton.tblSkill.Buff > 0)
             {
                 TableBuff tbl = TableManager.GetTableBuff(uiButton.tblSkill.Buff);
                 if(tbl != null)
                 {
-                    abuseTime = abuseTime.AddSeconds(tbl.Duration);
+                    buffEndTime = buffEndTime.AddSeconds(tbl.Duration);
                     List<Pawn> targets = PawnManager.Instance.FindSkillTargetForTutorial(skillIndex);
                     for (int i = 0; i < targets.Count; ++i)
-                        targets[i].AddBuff(uiButton.tblSkill.Buff, abuseTime);
+                        targets[i].AddBuff(uiButton.tblSkill.Buff, buffEndTime);
                 }
             }
             if (TutorialManager.Instance.Check(QuestCompleteCond.UseSkill))
