@@ -109,17 +109,17 @@ public class UIRankingsFriendItem : MonoBehaviour
 		{
 			this.sprFish.spriteName = tableChar.IconName;
 		}
-		int index2 = 0;
-		float value = 0f;
-		Util.GetWeightUnit(friendRankingInfo.weightStack, ref index2, ref value);
-		this.sprWeightUnit.spriteName = Defines.sprWeights[index2];
-		this.lblWeight.text = string.Format("{0:0.00}", value);
+		int unitIndex = 0;
+		float unitValue = 0f;
+		Util.GetWeightUnit(friendRankingInfo.weightStack, ref unitIndex, ref unitValue);
+		this.sprWeightUnit.spriteName = Defines.sprWeights[unitIndex];
+		this.lblWeight.text = string.Format("{0:0.00}", unitValue);
 		// The invade button is enabled only when all four hold in order: talkOs equals "android",
 		// the friend is logged in, the player has enough gold, and the friend is in the player's
 		// league.
-		string text = string.Empty;
-        text = "android";
-		bool flag = text.CompareTo(friendRankingInfo.friendInfo.talkOs) == 0;
+		string platform = string.Empty;
+        platform = "android";
+		bool flag = platform.CompareTo(friendRankingInfo.friendInfo.talkOs) == 0;
 		if (flag)
 		{
 			flag = friendRankingInfo.login;

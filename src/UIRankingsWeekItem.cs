@@ -39,10 +39,10 @@ public class UIRankingsWeekItem : MonoBehaviour
 		// The medal depends on kill count, not on rank.
 		this.sprMedal.spriteName = TableManager.GetMedalIconName(weightRankInfo.killCount);
 		this.lblRanking.text = (index + 1).ToString();
-		int index2 = 0;
-		float value = 0f;
-		Util.GetWeightUnit(weightRankInfo.weight, ref index2, ref value);
-		this.sprWeightUnit.spriteName = Defines.sprWeights[index2];
-		this.lblWeight.text = string.Format("{0:0.00}", value);
+		int unitIndex = 0;
+		float unitValue = 0f;
+		Util.GetWeightUnit(weightRankInfo.weight, ref unitIndex, ref unitValue);
+		this.sprWeightUnit.spriteName = Defines.sprWeights[unitIndex];
+		this.lblWeight.text = string.Format("{0:0.00}", unitValue);
 	}
 }
