@@ -52,30 +52,30 @@ public class UIRecordRevengeItem : MonoBehaviour
 	{
 		this.index = index;
 		RevengeInfo revengeInfo = AccountInfo.revengeInfos[index];
-		UILabel component = null;
-		UISprite component2 = null;
+		UILabel label = null;
+		UISprite sprLeague = null;
 		// The click handler is bound here rather than in Awake; rebinding replaces the previous
 		// delegate, so it stays single.
 		UIEventListener.Get(this.goBtnEnable).onClick = new UIEventListener.VoidDelegate(this.OnInvade);
-		component2 = Util.GetComponent<UISprite>(base.gameObject, "spr_league");
-		component2.spriteName = string.Format("icon_league{0}", revengeInfo.league);
-		component = Util.GetComponent<UILabel>(base.gameObject, "lbl_nickname");
-		component.text = revengeInfo.nickname;
-		component = Util.GetComponent<UILabel>(base.gameObject, "lbl_date");
+		sprLeague = Util.GetComponent<UISprite>(base.gameObject, "spr_league");
+		sprLeague.spriteName = string.Format("icon_league{0}", revengeInfo.league);
+		label = Util.GetComponent<UILabel>(base.gameObject, "lbl_nickname");
+		label.text = revengeInfo.nickname;
+		label = Util.GetComponent<UILabel>(base.gameObject, "lbl_date");
 		// Elapsed time uses the server clock; for example, 1 day 3 h 20 min shows as days, hours
 		// and minutes, and 45 min shows as minutes only.
 		TimeSpan timeSpan = AccountInfo.ServerNow - revengeInfo.date;
 		if (timeSpan.TotalDays >= 1.0)
 		{
-			component.text = string.Format(Tm.Text("T_UI_REVENGE_DHM_AGO"), timeSpan.Days, timeSpan.Hours, timeSpan.Minutes);
+			label.text = string.Format(Tm.Text("T_UI_REVENGE_DHM_AGO"), timeSpan.Days, timeSpan.Hours, timeSpan.Minutes);
 		}
 		else if (timeSpan.TotalHours >= 1.0)
 		{
-			component.text = string.Format(Tm.Text("T_UI_REVENGE_HM_AGO"), timeSpan.Hours, timeSpan.Minutes);
+			label.text = string.Format(Tm.Text("T_UI_REVENGE_HM_AGO"), timeSpan.Hours, timeSpan.Minutes);
 		}
 		else
 		{
-			component.text = string.Format(Tm.Text("T_UI_REVENGE_M_AGO"), timeSpan.Minutes);
+			label.text = string.Format(Tm.Text("T_UI_REVENGE_M_AGO"), timeSpan.Minutes);
 		}
 		// A logged-out target hides both buttons; a target in another league shows the disabled
 		// button instead.
