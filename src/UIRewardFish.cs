@@ -131,8 +131,8 @@ public class UIRewardFish : MonoBehaviour
 		// popup.
 		if ( TSingleton< UIManager>.Instance.pickFish.IsVisible())
 		{
-			UIPickFish uIPickFish = TSingleton< UIManager>.Instance.pickFish.GetComponent<UIPickFish>();
-			uIPickFish.EnableOkButton();
+			UIPickFish uiPickFish = TSingleton< UIManager>.Instance.pickFish.GetComponent<UIPickFish>();
+			uiPickFish.EnableOkButton();
 		}
 	}
 	
