@@ -219,8 +219,7 @@ public class UIRewardDead : MonoBehaviour
 
 	private void OnSaveScreenshot( GameObject go)
 	{
-        Texture2D srcTexture = texScreenshot;
-        ScreenshotManager.SaveImage( srcTexture, filename, "png");
+        ScreenshotManager.SaveImage( texScreenshot, filename, "png");
 	}
 
 	private void ScreenshotSaved( string path)
