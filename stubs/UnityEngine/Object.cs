@@ -162,7 +162,9 @@ namespace UnityEngine
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform m_parent;
 		public Vector3 localPosition { get; set; }
-		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		Quaternion m_localRotation = Quaternion.identity;
+		// The engine normalizes what it is given; a zero rotation becomes the identity.
+		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value.x == 0 && value.y == 0 && value.z == 0 && value.w == 0 ? Quaternion.identity : value; } }
 		public Vector3 localScale { get; set; } = Vector3.one;
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }

@@ -23,7 +23,7 @@ public class TutorialTests
 			string[] s = Screens(GameRun.Start(server, GameRun.NewDataFolder(), "tut1", GameRun.CreateAccount("Finn") +
 				"tap ui_help/btn_right\ntap ui_help/btn_right\ntap ui_help/btn_right\nwait 0.3\nscreen\n" +
 				"tap ui_station/btn_tutorial\nwait 4\nscreen\ntap " + right + "btn_shield\nwait 1\nscreen\n" +
-				"tap " + msg + "spr_close\nwait 1\nscreen\ntap " + right + "btn_skill1\nwait 1\nscreen\n" +
+				"tap " + msg + "spr_close\nwait 1\ntouch 200 360\nwait 1\nrelease\nscreen\ntap " + right + "btn_skill1\nwait 1\nscreen\n" +
 				"tap " + hud + "top/btn_station\nwait 3\nscreen\ntap " + msg + "spr_close\nwait 0.5\nscreen\n" +
 				"tap ui_station/btn_tutorial\nwait 4\ntap " + right + "btn_shield\nwait 1\nscreen\n"));
 			Assert.Equal(8, s.Length);
@@ -42,6 +42,8 @@ public class TutorialTests
 			Assert.Contains(msg + "spr_notice_top/lbl_msg \"Well done!", s[2]);
 			Assert.Contains(msg + "spr_close", s[2]);
 			Assert.DoesNotContain(ring, s[2]);
+			// J13: a touch left of the fish (a new account, never in the sea) steers it left.
+			Assert.True(Live.At(s[3], "fish_201")[0] < 0f, s[3]);
 			// J111: step 4 opens the fish's own skill with the ring on it; step 5 rings the station button, no touch effect.
 			Assert.Contains(right + "btn_skill1 sprite:Icon_Skill_16 [button]", s[3]);
 			Assert.Contains(ring + "/fx_touch", s[3]);
